@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Has no behaviour of its own.
+/// </summary>
+public class CardGrayItem : MonoBehaviour
+{
+}
