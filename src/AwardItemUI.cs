@@ -28,7 +28,7 @@ public class AwardItemUI : MonoBehaviour
         });
     }
 
-    public void SetInfo(AwardItem itemData,Action btnCall,int board = 90)
+    public void SetInfo(AwardItem itemData,Action btnCall = null,int board = 90)
     {
         // A null btnCall keeps any earlier callback, so reusing this item does not clear it.
         if (btnCall != null)

@@ -110,6 +110,13 @@ public class BaseSkill : MonoBehaviour
 //投射物技能
 public class FireSkill : BaseSkill
 {
+    //追踪方式（技能配置 tracking）
+    public static class Tracking
+    {
+        public const int FULL = 1; //全场随机追踪
+        public const int LIFE = 2; //追踪血量最少的单位
+    }
+
     protected bool onUpdateFire; //正在发射状态
     public Vector3 extrapos; //额外偏移量
 

@@ -10,7 +10,7 @@ public class BaseUI_C : MonoBehaviour
 
     }
     private Dictionary<Text, string> changeTextDic;
-    protected void Awake()
+    protected virtual void Awake()
     {
         isDestroy = false;
         if (changeTextDic == null)
@@ -54,20 +54,20 @@ public class BaseUI_C : MonoBehaviour
             }
         }
     }
-    protected void Start()
+    protected virtual void Start()
     {
 
     }
-    protected void OnEnable()
+    protected virtual void OnEnable()
     {
 
     }
-    protected void OnDisable()
+    protected virtual void OnDisable()
     {
 
     }
 
-    protected void OnDestroy()
+    protected virtual void OnDestroy()
     {
         isDestroy = true;
         EventManager.Instance.RemoveAction(EventEnum.UpdateText, GetValue);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class BoomEffect : BaseEffect {
     public string boomEffectName;
-    public void Play(Action action) {
+    public void Play(Action action = null) {
         WarManager.Instance.addToEffectList(this);
         myAction = action;
         // sign is taken from boomEffectName so recover returns the object to the pool matching its

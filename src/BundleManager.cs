@@ -75,11 +75,7 @@ public class BundleManager
     {
         LoadObjectInBundle(bundlename, name, (Object o) =>
         {
-            if (o != null)
-            {
-                TextAsset obj = (TextAsset)o;
-                LoadAction(obj);
-            }
+            LoadAction(o as TextAsset);
         });
     }
 

@@ -57,7 +57,7 @@ public class CardInfoUI_C : BaseUI_C
     /// The same instance may be reused, so every field set in UpdateInfo must be reset on each
     /// show.
     /// </summary>
-    public static void ShowUI(int cardid, bool isInFight)
+    public static void ShowUI(int cardid, bool isInFight = false)
     {
         UIManager.Instance.ShowUI(prefabPath, (ui) =>
         {

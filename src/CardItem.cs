@@ -70,7 +70,7 @@ public class CardItem : MonoBehaviour
     }
 
     //设置卡片信息
-    public void SetInfo(int id, CardUI_C cardui, bool _isFight, int index = 0)
+    public void SetInfo(int id, CardUI_C cardui, bool _isFight = false, int index = 0)
     {
         // Stored before any branch so later clicks and GetCardID reflect this call even when the
         // card is not owned.

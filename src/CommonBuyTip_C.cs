@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using cfg.Item;
 /// <summary>
 /// Stamina purchase dialog. Diamonds buy a configured amount while the daily limit allows it; a
 /// rewarded ad grants another configured amount.

@@ -610,7 +610,7 @@ public class Creature : MonoBehaviour{
     /// </summary>
     /// <param name="endPos">目标点</param>
     /// <param name="time">移动时间</param>
-    public virtual void moveTo(Vector3 endPos, float time, Action callBack = null , float delay = 0f)
+    public virtual void moveTo(Vector3 endPos, float time = 0.5f, Action callBack = null , float delay = 0f)
     {
         if (!gameObject.activeSelf) {
             return;

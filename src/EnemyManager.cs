@@ -430,7 +430,7 @@ public class EnemyManager
     /// </summary>
     private void makeEnemyByIndex(int x, int y, EnemyType type, int level, System.Action<Enemy> LoadAction)
     {
-        if (type == EnemyType.NONE)
+        if (type == EnemyType.EMPTY)
         {
             LoadAction?.Invoke(null);
             return;

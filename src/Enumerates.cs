@@ -1,4 +1,3 @@
-using DotaEnumerate;
 
 
 /// <summary>
@@ -59,6 +58,7 @@ public enum EnemyType
     EMPTY = 0,          // 代表空地
     SMALL_AGARIC = 2006,
     SMALL_VENOM = 2007,
+    MOLTEN_GIANT = 2014,
     PIT = 2018,
 
 }

@@ -1,45 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// NetClosed and NetConnected are fixed at 4 and 5, and later members count up from 5, so Test1 is
-/// 6. Inserting a member shifts every value after it.
-/// </summary>
-public enum EventEnum
-{
-    None = 0,
-    NetClosed = 4,
-    NetConnected = 5,
-    Test1,
-    UpdatePlayerList,
-    NavHomeTween,
-    AutoReward,
-    UIbackGround,
-    coinchange,
-    battelend,
-    stopwin,
-    PlayGameKarmaAdd,
-    besetvice,
-    cancelbesetvice,
-    LifeChange,
-    CutLife,
-    CloseYQEgg,
-
-
-
-    //公共
-    退回主界面刷新UI,
-    //登录
-    登录成功跳转主界面,
-    //主界面
-    主界面任务红点刷新,
-    //检查引导弹窗界面是否打开
-    检查引导弹窗界面是否打开,
-    //检查是否可以调整引导界面的优先级
-    检查是否可以调整引导界面的优先级,
-
-}
-
 //事件管理
 public class EventManager
 {

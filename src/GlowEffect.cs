@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class GlowEffect : BaseEffect
 {
-    public void Play(System.Action action)
+    public void Play(System.Action action = null)
     {
         WarManager.Instance.addToEffectList(this);
         myAction = action;

@@ -11,4 +11,8 @@ public enum LotteryDrawType
     /// 船
     /// </summary>
     SHIP = 1,
+    /// <summary>
+    /// 宝箱：即士兵宝箱
+    /// </summary>
+    TREASURE = ROLE,
 }

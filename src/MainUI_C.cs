@@ -1071,7 +1071,7 @@ public class MainUI_C : BaseUI_C
 	private void OnEnable()
 	{
 		base.OnEnable();
-		UIManager.Instance.CloseUI(LoadingUI_C.prefabPath, immediate: true);
+		UIManager.Instance.CloseUI(LoadingUI_C.prefabPath, isDestroy: true);
 		SoundManager.Instance.PlayBGMList("main2", "main3", "main4");
 	}
 

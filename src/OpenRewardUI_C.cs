@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using GameProtocol;
 using UnityEngine.UI;
 using DG.Tweening;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using cfg;
-using Table;
 
 public class PatrolUI_C : BaseUI_C
 {

@@ -823,7 +823,7 @@ public class PlayerManager
     /// progress and to nowNum of every task of that type. ACTION progress is mirrored into
     /// activetion.
     /// </summary>
-    public void TaskTargetAdd(TaskEnum taskEnum, int addCount)
+    public void TaskTargetAdd(TaskEnum taskEnum, int addCount = 1)
     {
         var taskList = IsHaveTheTask(taskEnum);
         if (taskList == null)
@@ -2144,7 +2144,7 @@ public class PlayerManager
                     string type = "";
                     // The ad type string is AdDailyShop for daily-store goods and AdBox for
                     // treasure goods. Treasure wins when both apply.
-                    if (sinfo.stype == SaleType.DailyStore) {
+                    if (sinfo.stype == StoreType.daily) {
                         type = "AdDailyShop";
                     }
 

@@ -1,6 +1,4 @@
-using cfg;
 using System.Collections.Generic;
-using Table;
 using UnityEngine;
 using UnityEngine.UI;
 

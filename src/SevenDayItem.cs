@@ -1,7 +1,5 @@
-using cfg;
 using System;
 using System.Collections.Generic;
-using Table;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using GameUtil;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using GameUtil;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine;

@@ -67,7 +67,7 @@ public class SkillManager
         return null;
     }
 
-    public List<Creature> GetEffectCreatures(BaseSkill bs, SkillBuffInfo sbInfo, Creature target)
+    public List<Creature> GetEffectCreatures(BaseSkill bs, SkillBuffInfo sbInfo, Creature target = null)
     {
         int tag = sbInfo.target;
         return GetTargetCretures(bs,tag,target);

@@ -96,7 +96,7 @@ public class Soldier : Creature {
     /// Order matters here. The level is recorded first. Old effects and skill components are
     /// cleared before new ones are added, so skills from an earlier release never mix in.
     /// </summary>
-    public virtual void releaseSkills(EleminateType eleminateType, List<int> skillIdArr) {
+    public virtual void releaseSkills(EleminateType eleminateType, List<int> skillIdArr = null) {
         // A NULL elimination type is treated as a plain THREE match.
         if (eleminateType == EleminateType.NULL) {
             eleminateType = EleminateType.THREE;

@@ -267,7 +267,7 @@ public class SoldierManager {
 	public void makeSoldierByIndex(int x, int y, SoldierType type, Action<Soldier> LoadAction) {
 		// None cells produce a null callback and no object. Every caller's callback must therefore
 		// tolerate null.
-		if(type == SoldierType.None) {
+		if(type == SoldierType.EMPTY) {
 			LoadAction?.Invoke(null);
 			return;
         }

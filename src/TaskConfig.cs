@@ -20,7 +20,7 @@ public class TaskInfo {
 }
 
 /// <summary>
-/// Task table keyed by id, loaded from "taskconfig". Rows are only loaded and stored here.
+/// Task table keyed by id, loaded from "taskconfig".
 /// </summary>
 public class TaskConfig:IConfigLoad {
 
@@ -78,6 +78,25 @@ public class TaskConfig:IConfigLoad {
             
 
         });
+    }
+
+    public TaskInfo GetInfo(int id)
+    {
+        if(_configDic.ContainsKey(id))
+        {
+            return _configDic[id];
+        }
+        return null;
+    }
+
+    public List<TaskInfo> GetTaskInfos()
+    {
+        List<TaskInfo> arr = new List<TaskInfo>();
+        foreach (var item in _configDic)
+        {
+            arr.Add(item.Value);
+        }
+        return arr;
     }
 
 }

@@ -225,7 +225,7 @@ public class UIManager
             }
         });
     }
-    public void LoadSpriteInQuality(Image image,int quality,bool infight,bool isRect =false)
+    public void LoadSpriteInQuality(Image image,int quality,bool infight = false,bool isRect =false)
     {
         // Any quality outside 1 to 6 keeps this default.
         string qualityStr = "role_ok";

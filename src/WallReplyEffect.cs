@@ -20,7 +20,7 @@ public class WallReplyEffect : BaseEffect
             damage_txt.font = o as Font;
         });
     }
-    public void setInfo(float damageValue, System.Action act)
+    public void setInfo(float damageValue, System.Action act = null)
     {
         endAct = act;
 

@@ -9,7 +9,7 @@ public class WallUnderAttack : BaseEffect
     /// <summary>
     /// 激活动作
     /// </summary>
-    public void Play(System.Action action)
+    public void Play(System.Action action = null)
     {
         WarManager.Instance.addToEffectList(this);
         myAction = action;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using mygame;
 using System.Runtime;
 using XGame;
 
@@ -1536,7 +1535,7 @@ public class WarManager : MonoBehaviour {
 	/// <param name="tag">魔物或怪物判断</param>
 	/// <param name="attackerIndex">施法者坐标</param>
 	/// <returns>指定魔物/怪物</returns>
-	public Creature getTracked( Vector2Int range, string tag, Vector2Int attackerIndex, bool isBuffSkill )
+	public Creature getTracked( Vector2Int range, string tag, Vector2Int attackerIndex, bool isBuffSkill = false )
 	{
 		// A range of (0,99) or (0,0) means the skill has no tracked target.
 		if( ( range.x == 0 && range.y == 99 ) || range.Equals( Vector2Int.zero ) )

@@ -622,7 +622,7 @@ public class WebRequestManager : MonoBehaviour
     }
     public void BuyGoods(Action<bool> action, int storeid , string orderid = "")
     {
-        StoreTemp tempInfo = StoreConfig.Instance.GetInfo(storeid);
+        StoreInfo tempInfo = StoreConfig.Instance.GetInfo(storeid);
         if (tempInfo != null)
         {
             action?.Invoke(true);
