@@ -31,8 +31,13 @@ public static class Host
         camera.orthographicSize = 9.6f;
         cam.transform.position = new Vector3(0, 0, -10);
 
+        // The canvas draws in screen pixels through its own camera.
+        var uiCamera = new GameObject("UI Camera").AddComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.orthographicSize = 960;
+        uiCamera.transform.position = new Vector3(540, 960, -10);
         var canvas = new GameObject("Canvas");
-        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<Canvas>().worldCamera = uiCamera;
         var root = canvas.AddComponent<RectTransform>();
         root.sizeDelta = new Vector2(1080, 1920);
         root.position = new Vector3(540, 960, 0);

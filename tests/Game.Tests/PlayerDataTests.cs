@@ -35,6 +35,7 @@ public class PlayerDataTests
         // CSVLoad picks the folder by language; every folder gets the same tables.
         string[] folders = { "configen", "configcn", "configcnt", "configpt", "configes" };
         foreach (string f in folders) File.WriteAllText(Path.Combine(dir, f + ".unity3d"), Tables);
+        File.WriteAllText(Path.Combine(dir, "StreamingAssets"), "== AssetBundleManifest AssetBundleManifest\n");
         var init = new GameObject("Init");
         init.AddComponent<Init>(); // Awake sets Init.Instance (LocalLoad); kept inactive so it never starts the game
         init.SetActive(false);

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>Boots the game the way the Player does, from a fresh state, and drives it with the Player's commands.</summary>
+public static class GameBoot
+{
+    public static string DataDir;
+
+    /// <summary>Clears the game's static singletons and the scene, then boots with an empty save into the main menu.</summary>
+    public static void Fresh(string resUrl = null, string configUrl = null, float seconds = 20, Action<string> seed = null)
+    {
+        PlayerLoop.Reset();
+        ClearStatics();
+        PlayerPrefs.Reset();
+        DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+        seed?.Invoke(DataDir);
+        Debug.ClearErrors();
+        PlayerLoop.Install();
+        Host.Boot(DataDir, resUrl, configUrl);
+        Host.Wait(seconds);
+    }
+
+    /// <summary>Boots again on the same save, as a second start of the program.</summary>
+    public static void Restart(float seconds = 20)
+    {
+        Application.Quit();
+        PlayerLoop.Reset();
+        ClearStatics();
+        PlayerPrefs.Reset();
+        Host.Boot(DataDir);
+        Host.Wait(seconds);
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string c in commands) Host.Execute(c, Console.Out);
+    }
+
+    public static string Text(string path) => GameObject.Find(path)?.GetComponent<Text>()?.text;
+
+    static void ClearStatics()
+    {
+        foreach (Type t in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsLiteral || f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
+                if (f.IsInitOnly) { (f.GetValue(null) as IDictionary)?.Clear(); (f.GetValue(null) as IList)?.Clear(); }
+                else f.SetValue(null, null);
+            }
+        }
+    }
+}
