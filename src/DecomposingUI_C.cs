@@ -139,6 +139,7 @@ public static void CloseUI()
         // level.
         List<AwardItem> list = data.GetUpGradeMaterial();
         data.DownGrade();
+        PlayerManager.Instance.SaveEquip();
         AwardShowUI_C.ShowUI(list,  null, TextConfig.Instance.GetText("text_1339"));
         PlayerManager.Instance.AddItem(list);
 

@@ -244,6 +244,7 @@ public class OpenRewardUI_C: BaseUI_C
 				// Rewards reach the inventory only after every one has been launched; leaving the
 				// screen earlier stops the coroutine and skips this call.
 				PlayerManager.Instance.AddItem(itemList);
+				PlayerManager.Instance.SaveCardData();
 
 			}
 		}

@@ -306,16 +306,13 @@ public class PlayerManager
             }
             SaveShip();
         }
-        // The callback runs before tasks and patrol data are loaded, so it cannot rely on
-        // GetTaskInfo or GetPatrolInfo yet.
+        InitTaskInfo();
+        
+        SetPatrolInfo();
         if (action != null)
         {
             action.Invoke();
         }
-        
-        InitTaskInfo();
-        
-        SetPatrolInfo();
     }
 
     /// <summary>
@@ -1641,6 +1638,8 @@ public class PlayerManager
         }
 
         itemDic.Clear();
+        EquipUpItemDic.Clear();
+        keysDic.Clear();
         string itemSaveString = PlayerPrefs.GetString("bag_item"+uidData);
         if (!string.IsNullOrEmpty(itemSaveString))
         {

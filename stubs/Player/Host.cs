@@ -53,8 +53,10 @@ public static class Host
         var initObject = new GameObject("Init");
         initObject.SetActive(false);
         Init init = initObject.AddComponent<Init>();
-        if (resUrl != null) { init.ResLoadPath = ResLoadPath.netload; ServerConfig.ResUrlOverride = resUrl; }
-        if (configUrl != null) { init.ConfigLoadPath = ConfigLoadPath.ServerLoad; ServerConfig.ConfigUrlOverride = configUrl; }
+        ServerConfig.ResUrlOverride = resUrl;
+        ServerConfig.ConfigUrlOverride = configUrl;
+        if (resUrl != null) init.ResLoadPath = ResLoadPath.netload;
+        if (configUrl != null) init.ConfigLoadPath = ConfigLoadPath.ServerLoad;
         initObject.SetActive(true);
         return init;
     }
@@ -70,7 +72,7 @@ public static class Host
                 Wait(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "click":
-                GameObject target = GameObject.Find(parts[1]);
+                GameObject target = FindNth(parts[1]);
                 if (target == null) output.WriteLine("no active object at " + parts[1]);
                 else if (!EventSystem.Click(target)) output.WriteLine("nothing to click at " + parts[1]);
                 Wait(PlayerLoop.Step);
@@ -93,6 +95,20 @@ public static class Host
                 break;
         }
         return !Application.QuitRequested;
+    }
+
+    /// <summary>GameObject.Find, where a segment "name#N" takes the N-th active child of that name (cloned list tiles).</summary>
+    static GameObject FindNth(string path)
+    {
+        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/', Math.Max(hash, 0)), end = hash < 0 ? -1 : path.IndexOf('/', hash);
+        if (hash < 0 || slash < 0 || !int.TryParse(end < 0 ? path.Substring(hash + 1) : path.Substring(hash + 1, end - hash - 1), out int n)) return GameObject.Find(path);
+        Transform parent = GameObject.Find(path.Substring(0, slash))?.transform;
+        for (int i = 0; parent != null && i < parent.childCount; i++)
+        {
+            GameObject c = parent.GetChild(i).gameObject;
+            if (c.name == path.Substring(slash + 1, hash - slash - 1) && c.activeInHierarchy && --n == 0) return end < 0 ? c : c.transform.Find(path.Substring(end + 1))?.gameObject;
+        }
+        return null;
     }
 
     public static void Wait(float seconds)
@@ -130,7 +146,7 @@ public static class Host
         }
         else
         {
-            GameObject go = GameObject.Find(path);
+            GameObject go = FindNth(path);
             if (go == null) sb.AppendLine("no active object at " + path);
             else Print(go.transform, 0, sb);
         }

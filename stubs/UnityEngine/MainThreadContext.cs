@@ -42,6 +42,12 @@ namespace UnityEngine
 
         internal static int Pending => s_Queue.Count;
 
-        internal static void Clear() { while (s_Queue.TryDequeue(out _)) { } }
+        // async void methods report their start and end here; while one awaits, frames keep to the wall clock.
+        static int s_Operations;
+        public override void OperationStarted() => Interlocked.Increment(ref s_Operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref s_Operations);
+        internal static bool Awaiting => Volatile.Read(ref s_Operations) > 0;
+
+        internal static void Clear() { while (s_Queue.TryDequeue(out _)) { } s_Operations = 0; }
     }
 }

@@ -27,10 +27,17 @@ namespace UnityEngine
         public static void Frame()
         {
             Install();
+            // Task.Delay counts wall-clock time: while an async method awaits, a frame lasts one Step of real time.
+            if (MainThreadContext.Awaiting)
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(s_LastFrame + Step * 1000 - s_Clock.Elapsed.TotalMilliseconds)));
+            s_LastFrame = s_Clock.Elapsed.TotalMilliseconds;
             InFrame = true;
             try { RunPhases(); }
             finally { InFrame = false; }
         }
+
+        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
+        static double s_LastFrame;
 
         internal static bool InFrame { get; private set; }
 

@@ -26,14 +26,20 @@ public static class GameBoot
     }
 
     /// <summary>Boots again on the same save, as a second start of the program.</summary>
-    public static void Restart(float seconds = 20)
+    public static void Restart(float seconds = 20, string resUrl = null)
+    {
+        End();
+        Host.Boot(DataDir, resUrl);
+        Host.Wait(seconds);
+    }
+
+    /// <summary>Ends the booted game and clears its statics, so the tests that follow start clean.</summary>
+    public static void End()
     {
         Application.Quit();
         PlayerLoop.Reset();
         ClearStatics();
         PlayerPrefs.Reset();
-        Host.Boot(DataDir);
-        Host.Wait(seconds);
     }
 
     public static void Run(params string[] commands)
@@ -51,8 +57,11 @@ public static class GameBoot
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (f.IsLiteral || f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
-                if (f.IsInitOnly) { (f.GetValue(null) as IDictionary)?.Clear(); (f.GetValue(null) as IList)?.Clear(); }
-                else f.SetValue(null, null);
+                // Collections are emptied (a field initializer does not run again), arrays kept, other references dropped.
+                object v = f.GetValue(null);
+                if (v is IDictionary d) d.Clear();
+                else if (v is IList l && !(v is Array)) l.Clear();
+                else if (!f.IsInitOnly && !(v is Array)) f.SetValue(null, null);
             }
         }
     }

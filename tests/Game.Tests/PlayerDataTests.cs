@@ -24,7 +24,7 @@ public class PlayerDataTests
 
     public PlayerDataTests()
     {
-        foreach (Type t in new[] { typeof(BundleManager), typeof(PlayerManager), typeof(SoldierConfig), typeof(UpgradeConfig),
+        foreach (Type t in new[] { typeof(BundleManager), typeof(PlayerManager), typeof(EventManager), typeof(SoldierConfig), typeof(UpgradeConfig),
                      typeof(ChapterConfig), typeof(ChapterRewardConfig) })
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 if (f.FieldType == t) f.SetValue(null, null);
