@@ -145,7 +145,7 @@ public class PlayerManager
         cardDic.Clear();
         // Login entry point. The order matters: config, health regeneration, ad allowances, the
         // new-player bag, unlocks, bag, chapters, cards, talents, tutorials, equipment and
-        // airships, then the callback, then tasks and patrol.
+        // airships, then tasks and patrol, then the callback.
         cardFightDic.Clear();
         //章节数据
         chapterDic.Clear();
@@ -175,6 +175,9 @@ public class PlayerManager
         // Health already above max_health is left as it is. Otherwise regeneration fills up to the
         // cap. Example: max 30, Health 25 and 12 regenerated gives 30.
         Health = Health >gameInitInfo.max_health ? Health : Mathf.Min(Health + initHealth, gameInitInfo.max_health);
+        // The points granted use up their time, so the running refill counts from the remainder.
+        EnergyTimeData = EnergyTimeData.AddSeconds(initHealth * hangHealth);
+        playerData.SetCfg(null);
 
         // Needs gameInitInfo from above, because a missing or expired allowance record is rebuilt
         // from it.
@@ -3091,7 +3094,7 @@ public class PlayerManager
                 }
             }
 
-            GainValue.AddGain(plushp, plusatk, plusdef, plusfatigue);
+            GainValue.AddGain(plusatk, plushp, plusdef, plusfatigue);
         }
     }
 

@@ -87,6 +87,12 @@ public static class Host
             case "menu":
                 output.WriteLine(Menu(parts[1], parts[2], parts[3]));
                 break;
+            case "select":
+                Dropdown dropdown = FindNth(parts[1])?.GetComponent<Dropdown>();
+                if (dropdown == null) output.WriteLine("no active dropdown at " + parts[1]);
+                else dropdown.value = int.Parse(parts[2]);
+                Wait(PlayerLoop.Step);
+                break;
             case "quit":
                 Application.Quit();
                 return false;

@@ -60,7 +60,7 @@ public class ActivityTests
     }
 
     [Fact]
-    public void PatrolRewardIsClaimedSavedAndTopUpByQuickPatrol()
+    public void PatrolRewardIsClaimedAndSavedAndAQuickPatrolAddsMore()
     {
         Boot(patrolSeconds: 3 * 3600 + 30);
         GameBoot.Run("click Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn", "wait 1");
