@@ -93,6 +93,9 @@ public static class Host
                 else dropdown.value = int.Parse(parts[2]);
                 Wait(PlayerLoop.Step);
                 break;
+            case "seed":
+                UnityEngine.Random.InitState(int.Parse(parts[1]));
+                break;
             case "quit":
                 Application.Quit();
                 return false;

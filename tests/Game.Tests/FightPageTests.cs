@@ -64,9 +64,9 @@ public class FightPageTests
         Assert.Equal(owned, GameBoot.Text("Canvas/Tip/CommonTips(Clone)/back(Clone)/content"));
         GameBoot.Run("wait 1");
         const string Ui = "Canvas/UI/CardRewardUI(Clone)/";
-        Assert.Equal((name, tip), (GameBoot.Text(Ui + "name"), GameBoot.Text(Ui + "named")));
-        Assert.Equal(SoldierConfig.Instance.GetItem(ChapterConfig.Instance.GetValue(chapter).charactorid).desc, GameBoot.Text(Ui + "Des"));
-        Assert.Equal(SoldierConfig.Instance.GetItem(ChapterConfig.Instance.GetValue(chapter).charactorid).icon, GameObject.Find(Ui + "movie").GetComponent<VideoPlayer>().clip.name);
+        SoldierDataStruct hero = SoldierConfig.Instance.GetItem(ChapterConfig.Instance.GetValue(chapter).charactorid);
+        Assert.Equal((name, tip, hero.desc), (GameBoot.Text(Ui + "name"), GameBoot.Text(Ui + "named"), GameBoot.Text(Ui + "Des")));
+        Assert.Equal(hero.icon, GameObject.Find(Ui + "movie").GetComponent<VideoPlayer>().clip.name);
         Assert.Equal(lineup, PlayerPrefs.GetString("fightcard1")); // the code swaps only cards 1006 and 1014 into the line-up
     }
 
@@ -78,7 +78,8 @@ public class FightPageTests
 
         Assert.Equal(3050, Pm.Dimond);
         Assert.Equal(2, Pm.GetCardData(1001).CardEXP);
-        Assert.Equal(3, GameObject.Find("Canvas/UI/AwardShowUI(Clone)/Grid/Content").transform.childCount - 2);
+        Transform shown = GameObject.Find("Canvas/UI/AwardShowUI(Clone)/Grid/Content").transform;
+        Assert.Equal("50,1,2", string.Join(",", Enumerable.Range(0, shown.childCount).Select(shown.GetChild).Where(t => t.name == "Item(Clone)").Select(t => t.Find("Num").GetComponent<Text>().text)));
         GameBoot.Restart();
         Assert.True(Pm.isGetReward(1001, 3));
         Assert.Equal((3050, 2), (Pm.Dimond, Pm.GetCardData(1001).CardEXP));

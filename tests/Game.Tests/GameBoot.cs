@@ -56,7 +56,9 @@ public static class GameBoot
             if (t.IsGenericTypeDefinition) continue;
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (f.IsLiteral || f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
+                if (f.IsLiteral || f.FieldType == typeof(string)) continue;
+                // Flags left set (a guide still running) go back to their defaults.
+                if (f.FieldType.IsValueType) { if (!f.IsInitOnly) f.SetValue(null, Activator.CreateInstance(f.FieldType)); continue; }
                 // Collections are emptied (a field initializer does not run again), arrays kept, other references dropped.
                 object v = f.GetValue(null);
                 if (v is IDictionary d) d.Clear();
