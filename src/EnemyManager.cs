@@ -1854,10 +1854,10 @@ public class EnemyManager
         for (int size = offset.Count - 1; size >= 0; size--)
         {
             Vector2Int temp = offset[size];
-            var i = temp.x + moveE.index.y;
-            var j = temp.y + moveE.index.x;
+            var i = temp.x + moveE.index.x;
+            var j = temp.y + moveE.index.y;
             {
-                if (EnemyMaker.Instance.isLegalIndex(temp.x, temp.y) && !occupy[temp.x, temp.y])
+                if (EnemyMaker.Instance.isLegalIndex(i, j) && !occupy[i, j])
                 {
                     bool CanMake = true;
                     for (int i1 = i; i1 > i - moveE.BodySize[1]; i1--)

@@ -158,8 +158,7 @@ public class SkillManager
         {
             case "Enemy":
                 Enemy enemy = bs.owner as Enemy;
-                EnemyManager.Instance.GetSameTypeEnemys(enemy.enemyType);
-                break;
+                return EnemyManager.Instance.GetSameTypeEnemys(enemy.enemyType);
             case "Soldier":
                 // owner is expected to be a Soldier whenever the GameObject is tagged "Soldier".
                 // The as cast gives null otherwise.

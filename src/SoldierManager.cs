@@ -953,14 +953,14 @@ public class SoldierManager {
 		for(int i = effect_range.Count - 1; i >= 0; i--) {
 			Vector2Int temp = startIndex;
 			// Range offsets are (column, row), so they are swapped onto the (row, column) index.
-			// Rows 6 and above hit the wall, which is added once. Row 0 and below are skipped.
+			// Rows 6 and above hit the wall, which is added once. Rows below 0 are skipped.
 			temp.x += effect_range[i].y;
 			temp.y += effect_range[i].x;
 			if(temp.x >= 6) {
 				if(res.IndexOf(WarManager.Instance.wall) == -1) {
 					res.Add(WarManager.Instance.wall);
                 }
-            } else if(temp.x > 0) {
+            } else if(temp.x >= 0) {
 				Soldier s = getSoldierByIndex(temp.x, temp.y);
 				if(s != null && res.IndexOf(s) == -1) {
 					res.Add(s);

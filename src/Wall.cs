@@ -3,8 +3,7 @@ using UnityEngine;
 public class Wall : Creature {
 
     /// <summary>
-    /// Rounds during which the wall still takes damage even while the global invincible flag is
-    /// set. This is decremented once per round.
+    /// Rounds during which the wall takes no damage. This is decremented once per round.
     /// </summary>
     public int invincibleRound = 0;
 
@@ -46,8 +45,8 @@ public class Wall : Creature {
         WarManager wManager = WarManager.Instance;
         wManager.mapComponent.onWallHited(pos);
         SoundManager.Instance.PlaySound(32);
-        // Life drops unless global invincibility is on and invincibleRound is 0.
-        if (!wManager.invincible || invincibleRound > 0) {
+        // Life drops unless global invincibility is on or invincible rounds remain.
+        if (!wManager.invincible && invincibleRound <= 0) {
             wManager.totalHurtNum += hitDamage;
             life -= hitDamage;
             RogueManager.Instance.onWallUnderAttackReleaseRogueSkill();

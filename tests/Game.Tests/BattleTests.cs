@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -128,6 +127,22 @@ public class BattleTests
         Assert.All(targets, e => Assert.True(e.life == e.maxLife || e.maxLife - e.life >= hit - 0.01f, e.maxLife - e.life + " < " + hit));
         Settle();
         Assert.NotEqual(board.Cast<int>(), SoldierMaker.Instance.MapData.Cast<int>());
+    }
+
+    [Fact]
+    public void BoardWithoutMovesIsRebuilt()
+    {
+        Battle();
+        int[] types = { 1001, 1003, 1004, 1005 };
+        for (int x = 0; x < 6; x++)
+            for (int y = 0; y < 6; y++)
+                SoldierMaker.Instance.MapData[x, y] = types[x % 2 * 2 + y % 2]; // a 2x2 tiling: no swap lines up three
+        Pass();
+        SoldierMaker.Instance.searchCanEleminateByMoveOneTime();
+        Assert.True(SoldierMaker.Instance.CanEleminate());
+        for (int x = 0; x < 6; x++)
+            for (int y = 0; y < 6; y++)
+                Assert.Equal(SoldierMaker.Instance.MapData[x, y], (int)SoldierManager.Instance.getSoldierByIndex(x, y).soldierType);
     }
 
     static bool MakesLine(int[,] m, Vector2Int a, Vector2Int b)
