@@ -75,4 +75,14 @@ public class DataTests
         Assert.True(UpgradeConfig.Instance.GetLevelValue(40002, 2) > 0);
         Assert.Equal("Fight", TextConfig.Instance.GetText("text_3"));
     }
+
+    [Fact]
+    public void TaskConfigFindsEveryTaskById()
+    {
+        TaskConfig.Instance.LoadConfig(null);
+        var tasks = TaskConfig.Instance.GetTaskInfos();
+        Assert.True(tasks.Count > 7);
+        Assert.All(tasks, t => Assert.Same(t, TaskConfig.Instance.GetInfo(t.id)));
+        Assert.Null(TaskConfig.Instance.GetInfo(0));
+    }
 }
