@@ -53,11 +53,12 @@ public class FightPageTests
     }
 
     [Theory]
-    [InlineData(1002, "Storm Caller", "Already owned: turned into experience", "You already own Storm Caller")]
+    [InlineData(1002, "Inferno Sage", "Already owned: turned into experience", "You already own Inferno Sage")]
     [InlineData(1001, "Laser Hero", "Reward for clearing chapter 1", null)]
     public void HeroPreviewShowsTheChapterHero(int chapter, string name, string tip, string owned)
     {
         AfterFirstWin(chapter);
+        if (owned != null) Pm.AddCard(1006, 1, 1); // the hero of chapter 1002, as its chest 2-3 grants it
         string lineup = PlayerPrefs.GetString("fightcard1");
         GameBoot.Run("click " + Fight + "Item");
 
@@ -67,7 +68,8 @@ public class FightPageTests
         SoldierDataStruct hero = SoldierConfig.Instance.GetItem(ChapterConfig.Instance.GetValue(chapter).charactorid);
         Assert.Equal((name, tip, hero.desc), (GameBoot.Text(Ui + "name"), GameBoot.Text(Ui + "named"), GameBoot.Text(Ui + "Des")));
         Assert.Equal(hero.icon, GameObject.Find(Ui + "movie").GetComponent<VideoPlayer>().clip.name);
-        Assert.Equal(lineup, PlayerPrefs.GetString("fightcard1")); // the code swaps only cards 1006 and 1014 into the line-up
+        // an owned 1006 takes slot 0 and card 1001 leaves the line-up; an unowned hero changes nothing
+        Assert.Equal(owned == null ? lineup : lineup.Replace("\"y\":1001}", "\"y\":1006}"), PlayerPrefs.GetString("fightcard1"));
     }
 
     [Fact]
