@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -26,21 +25,11 @@ public static class Define
     public static readonly bool IsEditor = false;
 
     /// <summary>
-    /// Dependencies of a bundle from the loaded manifest; without recursive only the direct ones,
-    /// which no other dependency already pulls in.
+    /// Dependencies of a bundle from the loaded manifest, which lists them all.
     /// </summary>
     public static string[] GetAssetBundleDependencies(string assetBundleName, bool recursive)
     {
         AssetBundleManifest manifest = BundleManager.Instance.GetAsset("StreamingAssets", "AssetBundleManifest") as AssetBundleManifest;
-        if (manifest == null)
-        {
-            return new string[0];
-        }
-        string[] all = manifest.GetAllDependencies(assetBundleName);
-        if (recursive)
-        {
-            return all;
-        }
-        return all.Where(dep => !all.Any(other => manifest.GetAllDependencies(other).Contains(dep))).ToArray();
+        return manifest == null ? new string[0] : manifest.GetAllDependencies(assetBundleName);
     }
 }

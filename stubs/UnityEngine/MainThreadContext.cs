@@ -40,7 +40,6 @@ namespace UnityEngine
             }
         }
 
-        internal static int Pending => s_Queue.Count;
 
         // async void methods report their start and end here; while one awaits, frames keep to the wall clock.
         static int s_Operations;

@@ -70,12 +70,6 @@ namespace UnityEngine
             Lifecycle.Hook();
         }
 
-        /// <summary>Sends a message (e.g. OnApplicationFocus with true) to every live script of the scene.</summary>
-        public static void Broadcast(string message, params object[] args) => Lifecycle.Broadcast(message, args);
-
-        /// <summary>Continuations posted to the frame loop and not yet run.</summary>
-        public static int PendingPosts => MainThreadContext.Pending;
-
         internal static event Action OnReset;        // other parts of the stand-in drop their state
 
         /// <summary>Drops the whole scene and the stand-in's state (time, coroutines, posted work) for a fresh start.</summary>

@@ -19,7 +19,6 @@ public static class GameBoot
         DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         seed?.Invoke(DataDir);
-        Debug.ClearErrors();
         PlayerLoop.Install();
         Host.Boot(DataDir, resUrl, configUrl);
         Host.Wait(seconds);
