@@ -78,6 +78,7 @@ public class GiftBagUI_C : BaseUI_C
                                     break;
                                 case 10:
                                     PlayerManager.Instance.AddCard(infos[i].x, infos[i].z);
+                                    PlayerManager.Instance.SaveCardData();
                                     break;
                             }
                         }

@@ -456,7 +456,7 @@ public class PlayerManager
     }
 
     /// <summary>
-    /// Changes the in-memory list only.
+    /// Saves the list under the key that loading reads.
     /// </summary>
     public void AddUnlockSolider(int id)
     {
@@ -468,6 +468,7 @@ public class PlayerManager
         {
             SoliderUnlock = new List<int>() {id};
         }
+        PlayerPrefs.SetString("UnlockSolider" + uid, JsonMapper.ToJson(SoliderUnlock));
     }
     
     /// <summary>
@@ -1372,7 +1373,7 @@ public class PlayerManager
         {
             // Wall HP is the config value for the level, plus the base HP of the selected airship
             // when that ship exists.
-            var value = UpgradeConfig.Instance.GetLevelValue(40001, level);
+            var value = UpgradeConfig.Instance.GetLevelValue(40001, Level);
             var curShipData = GetFlyShipData(ShipID);
             if (curShipData != null)
             {
@@ -1669,7 +1670,7 @@ public class PlayerManager
     /// <param name="awardItems"></param>
     public void AddItem(List<AwardItem> awardItems)
     {
-        // Type 1 is a bag item, 2 equipment of the given quality, 3 an airship added locked, and 4
+        // Type 1 is a bag item, 2 equipment of the given quality, 3 an airship (unlocked), and 4
         // soldier copies at level 1. Other types are skipped. Cards are not saved here, so callers
         // must call SaveCardData.
         for (int i = 0; i < awardItems.Count; i++)
@@ -1687,7 +1688,7 @@ public class PlayerManager
                     AddCard(item.itemId, item.itemNum,1);
                     break;
                 case 3:
-                AddFlyShip(item.itemId,false);
+                AddFlyShip(item.itemId,true);
                     break;
             }
         }
@@ -1952,13 +1953,13 @@ public class PlayerManager
     /// <param name="action"></param>
     /// <param name="cardid"></param>
     public void RemoveCardInID(Action<bool> action, int cardid) {
-        // Does not save; a following AddFightCard or SaveFightCardData persists the change. The
-        // callback fires only when the card was in the line-up.
+        // The removal is saved at once. The callback fires only when the card was in the line-up.
         bool issuc = false;
         int _pos = isCardHavePos(cardid);
         if (_pos != -1) {
             if (cardFightDic.ContainsKey(_pos)) {
                 cardFightDic.Remove(_pos);
+                SaveFightCardData();
                 issuc = true;
                 if (action != null) {
                     action(issuc);
@@ -3743,9 +3744,13 @@ public class PlayerManager
     /// </summary>
     /// <param name="id"></param>
     public void AddFlyShip(int id,bool unlock) {
-        // Existing ids are left unchanged, so an airship won again keeps its level, lock state and
-        // equipment.
-        if (!FlyShipDic.ContainsKey(id)) {
+        // An existing id keeps its level and equipment; a won airship (unlock true) is unlocked.
+        if (FlyShipDic.ContainsKey(id)) {
+            if (unlock && !FlyShipDic[id].UnLock) {
+                FlyShipDic[id].UnLock = true;
+                SaveShip();
+            }
+        } else {
             FlyShipData ship = new FlyShipData(id);
 
             ship.UnLock = unlock;

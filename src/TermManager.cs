@@ -480,7 +480,7 @@ public class TermManager {
         // added after the crit, then the target's reduction applies, then the extra-damage
         // multipliers apply to everything.
         if (attacker == null || target == null) return 0;
-        float attack = GetCurAttack();
+        float attack = WarManager.Instance.TotalAttack;
         SkillDataStruct skillData = attacker?.skill?.skillData;
         float injuryReductionRate = 0;
         if (skillData == null) {

@@ -415,6 +415,7 @@ public class WarManager : MonoBehaviour {
 					}
 					wall.OnEnter();
 					SoldierManager.Instance.InitExtraData();
+					ExtraGlobalAttack = 0;
 					RogueManager.Instance.restoreRogueSkill( cData );
                     mapComponent.enterMap( haveGameData );
 					levelType = cRound >= 1 ? "Normal" : "Restore";

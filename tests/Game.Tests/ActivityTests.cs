@@ -64,11 +64,12 @@ public class ActivityTests
     {
         Boot(patrolSeconds: 3 * 3600 + 30);
         GameBoot.Run("click Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn", "wait 1");
-        Assert.Equal("360", GameBoot.Text(Patrol + "Mask/Rect/Content/Item(Clone)/Num")); // 18 blocks: 36 kills x 10 gold
+        Assert.Equal("360", GameBoot.Text(Patrol + "Mask/Rect/Content/Item(Clone)/Num")); // 18 blocks: 180 kills x 2 gold
+        Assert.Equal(("2/min", "1/min"), (GameBoot.Text(Patrol + "Income/Item1/content"), GameBoot.Text(Patrol + "Income/Item2/content")));
 
         GameBoot.Run("click " + Patrol + "GetAward", "wait 1");
         Assert.Equal(2360, Pm.Gold);
-        Assert.Equal(72, Pm.GetItemNum(1023)); // 36 kills x 2 exp
+        Assert.Equal(180, Pm.GetItemNum(1023)); // 180 kills x 1 exp
         var saved = JsonMapper.ToObject<PatrolInfo>(PlayerPrefs.GetString("PatrolInfo1"));
         Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - saved.startTime, 0, 5);
         Assert.Empty(saved.awardItems);
@@ -89,7 +90,7 @@ public class ActivityTests
         Boot(patrolSeconds: 20 * 3600);
         GameBoot.Run("click Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn", "wait 1");
         Assert.Equal(72, Pm.GetPatrolInfo().tenCount);
-        Assert.Equal("1.44K", GameBoot.Text(Patrol + "Mask/Rect/Content/Item(Clone)/Num")); // 720 minutes: 144 kills x 10 gold
+        Assert.Equal("1.44K", GameBoot.Text(Patrol + "Mask/Rect/Content/Item(Clone)/Num")); // 720 minutes: 720 kills x 2 gold
 
         GameBoot.Run("click " + Patrol + "GetQuikAward", "wait 1"); // past 30 min: the ad doubles the pending reward
         Assert.Equal(2000 + 2 * 1440, Pm.Gold);
@@ -152,6 +153,9 @@ public class ActivityTests
         Assert.True(Pm.IsSoliderUnlock(1002));
         Assert.NotNull(Pm.GetCardData(1002));
         Assert.Equal((7000, 3300), (Pm.Gold, Pm.Dimond));
+        GameBoot.Restart();
+        Assert.True(Pm.IsSoliderUnlock(1002));
+        Assert.NotNull(Pm.GetCardData(1002));
     }
 
     [Fact]

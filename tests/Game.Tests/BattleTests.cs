@@ -292,6 +292,36 @@ public class BattleTests
     }
 
     [Fact]
+    public void WallLifeFollowsThePlayersLevel()
+    {
+        Menu();
+        Pm.Level = 2;
+        GameBoot.Run("click Canvas/Back/FightUI(Clone)/fightbutton");
+        Settle();
+        Assert.Equal(1200f, War.wall.maxLife); // UpgradeConfig 40001 at level 2, and the Scout's 100
+    }
+
+    [Fact]
+    public void HitsTakeTheBattlesTotalAttackWithOverchargeForThatBattleOnly()
+    {
+        Battle(); // Overcharge: attack +10%
+        Assert.Equal(War.BaseAttack * 1.1f, War.TotalAttack, 2);
+        Soldier soldier = SoldierManager.Instance.Soldiers[0];
+        soldier.releaseSkills(EleminateType.THREE); // the shot of a match
+        float Hit() { UnityEngine.Random.InitState(5); return TermManager.Instance.GetHitDamage(soldier, Enemies[0], EleminateType.THREE); }
+        float boosted = Hit();
+        War.ExtraGlobalAttack = 0;
+        Assert.Equal(Hit() * 1.1f, boosted, 2);
+
+        War.ExtraGlobalAttack = 10; // as a pick leaves it
+        GameBoot.Run("click Canvas/UI/WarUI(Clone)/contenttop/Pause/btn", "wait 0.5", "click " + Pause + "home", "wait 0.5",
+            "click " + Top + "QuitTipsUI(Clone)/btn_group/quit", "wait 1", "click " + Result + "btn_group/getReward", "wait 2",
+            "click Canvas/Back/FightUI(Clone)/fightbutton");
+        Settle(null);
+        Assert.Equal(War.BaseAttack, War.TotalAttack);
+    }
+
+    [Fact]
     public void SameTypeTargetFindsEveryEnemyOfTheCastersType()
     {
         Battle();

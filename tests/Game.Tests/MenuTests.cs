@@ -24,11 +24,11 @@ public class MenuTests
         GameBoot.Fresh(seed: d => File.WriteAllText(Path.Combine(d, "PlayerPrefs.json"), JsonMapper.ToJson(prefs)));
     }
 
-    /// <summary>A player of the given level (save already started) whose patrol has run for hours, then claims it.</summary>
+    /// <summary>A player of the given level (save already started) whose patrol has run for 29 blocks (290 exp), then claims it.</summary>
     static void ClaimPatrol(int level)
     {
         Boot(new Dictionary<string, string> { ["UnlockFeaturem1"] = "[1,3,1279,1280]", ["GuildListm1"] = "[101,109,112]",
-            ["PatrolInfom1"] = "{\"startTime\":1,\"tenCount\":0,\"days\":0,\"useQuikCount\":0,\"awardItems\":[]}" },
+            ["PatrolInfom1"] = "{\"startTime\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 17430) + ",\"tenCount\":0,\"days\":0,\"useQuikCount\":0,\"awardItems\":[]}" },
             new Dictionary<string, int> { ["isnewplayerm1"] = 1, ["Levelm1"] = level, ["Dimondm1"] = 3000, ["Healthm1"] = 30 });
         GameBoot.Run("click Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn", "wait 1",
             "click Canvas/UI/PatrolUI(Clone)/GetAward", "wait 2", "click Canvas/UI/AwardShowUI(Clone)/Bg", "wait 1");
@@ -145,8 +145,8 @@ public class MenuTests
     [Fact]
     public void ExpRaisesTheLevelWithItsRewardAndLevelPopupsQueue()
     {
-        ClaimPatrol(1);   // 288 exp: level 2 at 100, level 3 at 150 more
-        Assert.Equal((3, 38), (Pm.Level, Pm.Exp));
+        ClaimPatrol(1);   // 290 exp: level 2 at 100, level 3 at 150 more
+        Assert.Equal((3, 40), (Pm.Level, Pm.Exp));
         Assert.Equal((3000 + 120 + 130, 30 + 20), (Pm.Dimond, Pm.Health));
         Assert.Single(GameObject.Find("Canvas/TopUI").GetComponentsInChildren<UpLevelUI_C>());
         Assert.Equal("You reached level 2!", GameBoot.Text(Top + "UpLevelUI(Clone)/node/LevelContent"));

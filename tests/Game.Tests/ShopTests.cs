@@ -114,6 +114,8 @@ public class ShopTests
         Transform shown = GameObject.Find(Reward + "/ItemPar").transform;
         Assert.Equal(10, Enumerable.Range(0, shown.childCount).Count(i => shown.GetChild(i).gameObject.activeSelf)); // the flying effects are hidden
         Assert.Equal(10, StoreOutputConfig.Instance.GetAwardItems(StoreConfig.Instance.GetInfo(2).out_id).Count);
+        // The bonus draw is a rare airship, which becomes the player's beside the first one.
+        Assert.True(JsonMapper.ToObject(PlayerPrefs.GetString("SaveShip1")).Cast<JsonData>().Count(s => (bool)s["unlock"]) >= 2);
     }
 
     [Fact]

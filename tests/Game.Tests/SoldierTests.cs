@@ -35,6 +35,7 @@ public class SoldierTests
         Click(Card + "backA/Content/Item(Clone)");   // slot 0: 1001
         Click("SelectItem/content/removebutton");
         Assert.Equal(0, PlayerManager.Instance.GetPosCard(0));
+        Assert.DoesNotContain("1001", Saved("fightcard"));
         Click(Card + "backB/Content/Item(Clone)");   // owned list, highest quality first: 1002
         Click("SelectItem/content/fightbutton");
         Assert.Equal(1002, PlayerManager.Instance.GetPosCard(0));
