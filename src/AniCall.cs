@@ -12,6 +12,7 @@ public class AniCall : MonoBehaviour
     {
         public IEnumerator coroutine;
         public float time;
+        public Action action;
     }
 
     void Awake()
@@ -51,6 +52,7 @@ public class AniCall : MonoBehaviour
                         StopCoroutine(item.coroutine);
                     }
                     item.coroutine = AniEvent(animName, time, action);
+                    item.action = action;
                 }
             }
 
@@ -59,6 +61,7 @@ public class AniCall : MonoBehaviour
                 var aniCall = new AniCoroutine();
                 aniCall.time = time;
                 aniCall.coroutine = AniEvent(animName, time, action);
+                aniCall.action = action;
                 aniCalss.Add(aniCall);
             }
         }
@@ -86,8 +89,13 @@ public class AniCall : MonoBehaviour
         {
             foreach (var item in mAniDic[animName])
             {
-                // A coroutine that DelAllEvent has nulled out throws here, so events must be
-                // re-added after DelAllEvent before Play.
+                // A fresh coroutine is made on each play, since a finished one cannot run again;
+                // events must be re-added after DelAllEvent before Play.
+                if (item.coroutine != null)
+                {
+                    StopCoroutine(item.coroutine);
+                }
+                item.coroutine = AniEvent(animName, item.time, item.action);
                 StartCoroutine(item.coroutine);
             }
             mAnim.Play(animName, 0, 0);
