@@ -128,6 +128,7 @@ public class BaseBoss : Enemy
         {
             foreach (var ps in anis)
             {
+                if (ps == null) continue;
                 yield return new WaitForSeconds(ps.main.startDelayMultiplier - delay2);
                 delay2 = ps.main.startDelayMultiplier;
                 ps.gameObject.SetActive(true);
