@@ -182,7 +182,7 @@ public class BaseBullet : MonoBehaviour
         // Tracked shots ignore trigger contacts and hit only through OnHitTracked.
         if (tracked == null)
         {
-            if (other.gameObject == owner.owner.gameObject)
+            if (owner != null && owner.owner != null && other.gameObject == owner.owner.gameObject)
             {
                 return;
             }
