@@ -581,9 +581,9 @@ public class ImpactEjection : BaseSkill
             {
                 skillData.damage_multiplier = skillData.ejection_damping[hit_count - 1];
             }
-            // Range(0, 1) with ints always returns 0, so any scatter_rate of 0 or more counts the
-            // hit.
-            if (UnityEngine.Random.Range(0, 1) <= skillData.scatter_rate)
+            // A float roll from 0 to 1 is compared with scatter_rate, so the hit counts with that
+            // chance.
+            if (UnityEngine.Random.Range(0f, 1f) <= skillData.scatter_rate)
             {
                 //增加命中数量
                 hit_count++;
