@@ -29,6 +29,10 @@ public class BoltBullet : BaseBullet
                 Creature creature = hit.GetComponent<Creature>();
                 if (creature == null || creature.life <= 0)
                 {
+                    if (hideFace)
+                    {
+                        clear();
+                    }
                     return;
                 }
 
