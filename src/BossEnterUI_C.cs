@@ -102,6 +102,9 @@ public class BossEnterUI_C : BaseUI_C {
     /// </summary>
     void playSkeletonAni(string name) {
         bool hasAni = false;
+        if (skeleton.SkeletonData == null) {
+            return;
+        }
         foreach (var animation in skeleton.SkeletonData.Animations.Items) {
             if (animation.Name == name) {
                 hasAni = true;
