@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
@@ -144,7 +145,7 @@ public class CSVLoad
         var dt = s.Split(';');
         foreach (var item in dt)
         {
-            float.TryParse(item, out float a);
+            float.TryParse(item, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float a);
             if (a != 0)
             {
                 floatArr.Add(a);
@@ -159,7 +160,7 @@ public class CSVLoad
         {
             return 0;
         }
-        float.TryParse(s, out float a);
+        float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float a);
         return a;
     }
 
@@ -174,9 +175,9 @@ public class CSVLoad
 
         // The input needs at least three ';' pieces, or indexing throws. A bad piece leaves that
         // part at 0.
-        float.TryParse(dt[0], out v.x);
-        float.TryParse(dt[1], out v.y);
-        float.TryParse(dt[2], out v.z);
+        float.TryParse(dt[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.x);
+        float.TryParse(dt[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.y);
+        float.TryParse(dt[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.z);
         return v;
     }
 
@@ -189,10 +190,10 @@ public class CSVLoad
         Vector4 v = new Vector4();
         var dt = s.Split(';');
 
-        float.TryParse(dt[0], out v.x);
-        float.TryParse(dt[1], out v.y);
-        float.TryParse(dt[2], out v.z);
-        float.TryParse(dt[3], out v.w);
+        float.TryParse(dt[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.x);
+        float.TryParse(dt[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.y);
+        float.TryParse(dt[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.z);
+        float.TryParse(dt[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.w);
         return v;
     }
     public static Vector2 GetStrToVector2(string s)
@@ -204,8 +205,8 @@ public class CSVLoad
         Vector2 v = new Vector2();
         var dt = s.Split(';');
 
-        float.TryParse(dt[0], out v.x);
-        float.TryParse(dt[1], out v.y);
+        float.TryParse(dt[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.x);
+        float.TryParse(dt[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v.y);
 
         return v;
     }
@@ -221,8 +222,8 @@ public class CSVLoad
         // The values are parsed as floats and then cut off, so "2.7;-1.5" gives (2, -1).
         float x = 0;
         float y = 0;
-        float.TryParse(dt[0], out x);
-        float.TryParse(dt[1], out y);
+        float.TryParse(dt[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+        float.TryParse(dt[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
         v.x = (int)x;
         v.y = (int)y;
         return v;
