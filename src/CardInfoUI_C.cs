@@ -297,6 +297,7 @@ public class CardInfoUI_C : BaseUI_C
             UIManager.Instance.LoadSpriteInQuality(iconkuang, card.quality, isInFight);
             UIManager.Instance.LoadSpriteInIcon(icon, icon_name);
             islock.SetActive(false);
+            upgradegameobject.SetActive(true);
 
             upgradetext.text = cardData.GetUpgradeMoney().ToString();
             suregold.text = cardData.GetUpgradeMoney().ToString();
@@ -334,8 +335,7 @@ public class CardInfoUI_C : BaseUI_C
             qulitytext.text = "";
 
             ShowList(true);
-            // Hidden for unowned units. The owned branch above never calls SetActive(true), so the
-            // button stays hidden until something else re-enables it.
+            // Hidden for unowned units. The owned branch above shows it again on each refresh.
             upgradegameobject.SetActive(false);
             islock.SetActive(true);
             expslidereffect.fillAmount = 0;

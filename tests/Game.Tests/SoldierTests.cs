@@ -79,6 +79,8 @@ public class SoldierTests
         Assert.Equal("Laser Hero", GameBoot.Text(Info + "name"));
         Assert.NotNull(GameObject.Find(Info + "lock"));
         Assert.Null(GameObject.Find(Info + "upgradbutton"));
+        CardInfoUI_C.ShowUI(1001);   // an owned soldier again on the same panel
+        Assert.NotNull(GameObject.Find(Info + "upgradbutton"));
     }
 
     [Fact]
