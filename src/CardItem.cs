@@ -139,8 +139,8 @@ public class CardItem : MonoBehaviour
                 lvtext.text = "";
                 lvbackgameobject.SetActive(false);
                 icon.gameObject.SetActive(false);
-                // Only the effect bar is reset here; curexpslider keeps the fill from an earlier
-                // call on this tile.
+                // Both bars are reset so an empty slot shows no progress from an earlier call.
+                curexpslider.fillAmount = 0;
                 curexpslidereffect.fillAmount = 0;
             }
         }
