@@ -107,14 +107,14 @@ public class ChapterItem : MonoBehaviour
             // Only one chest may carry the "cur" marker: the first with level at or past MaxIndex
             // in the current chapter claims the empty currewardindex, and later chests then fail
             // this test until it is cleared elsewhere.
-            cur.SetActive(temp.chapterid == chapdata.curChapterInfo.chapterid && chaprewardinfo.level >= chapdata.MaxIndex && PlayerManager.Instance.currewardindex == "");
+            cur.SetActive(temp != null && temp.chapterid == chapdata.curChapterInfo.chapterid && chaprewardinfo.level >= chapdata.MaxIndex && PlayerManager.Instance.currewardindex == "");
             if (cur.activeSelf)
             {
                 PlayerManager.Instance.currewardindex = string.Format("{0}-{1}", chaprewardinfo.id, chaprewardinfo.level);
             }
 
             // Chests of earlier chapters, and the current one, show a full bar.
-            if (temp.chapterid < chapdata.curChapterInfo.chapterid || cur.activeSelf)
+            if ((temp != null && temp.chapterid < chapdata.curChapterInfo.chapterid) || cur.activeSelf)
             {
                 slider.value = 1;
             }
