@@ -18,7 +18,7 @@ public class ChooseRogueUI_C : BaseUI_C
 
     /// <summary>
     /// The callback is set after the UI object exists, and OnEnable may already have rolled skills
-    /// by then, so an empty roll there fires no callback.
+    /// by then, so an empty roll there is reported once the callback arrives.
     /// </summary>
     public static void ShowUI(System.Action<bool, RogueSkillDataStruct> call)
     {
@@ -37,6 +37,7 @@ public class ChooseRogueUI_C : BaseUI_C
     #region 组件
     protected ScrollRect scrollRect;
     protected System.Action<bool, RogueSkillDataStruct> chooseCall;
+    private bool emptyRollPending;
 
     protected Button reChoose;
     protected Text tips;
@@ -88,6 +89,7 @@ public class ChooseRogueUI_C : BaseUI_C
         // clicks.
         EventManager.Instance.AddAction(EventEnum.OnClickRogueSkillUI, GetCall);
         WarManager.Instance.DoReport("skill_panel_show");
+        emptyRollPending = false;
         RandomRogueSkill();
         if (RemoteManager.Instance.CanPlayInsert("skill_panel"))
         {
@@ -114,6 +116,12 @@ public class ChooseRogueUI_C : BaseUI_C
     #region 方法
     private void SetCall(System.Action<bool, RogueSkillDataStruct> call)
     {
+        if (emptyRollPending)
+        {
+            emptyRollPending = false;
+            call?.Invoke(true, null);
+            return;
+        }
         chooseCall = call;
     }
 
@@ -219,6 +227,7 @@ public class ChooseRogueUI_C : BaseUI_C
         // With nothing to offer, the panel reports success with a null skill and closes at once.
         if (lst == null || lst.Count == 0)
         {
+            emptyRollPending = chooseCall == null;
             chooseCall?.Invoke(true, null);
             CloseUI();
             return;
