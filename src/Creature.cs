@@ -42,6 +42,7 @@ public class Creature : MonoBehaviour{
     protected float FreezeResistance = 0f;
     protected string defaultLayer;
     private System.Collections.IEnumerator tonFrameCoroutine;
+    private System.Collections.IEnumerator aniCallCoroutine;
 
     void Awake(){
         defaultLayer = tag;
@@ -312,34 +313,34 @@ public class Creature : MonoBehaviour{
         if (life < 0f) {
             return;
         }
-        SetCanMove(canNotMove);
         if(canNotMove){
             debuffList.Add(buff);
         }else{
             debuffList.Remove(buff);
         }
+        SetCanMove(canNotMove);
     }
     public void setStunBuff(BaseBuff buff, bool canNotMove){
         if(life < 0f){
             return;
         }
-        SetCanMove(canNotMove);
         if (canNotMove){
             debuffList.Add(buff);
         }else{
             debuffList.Remove(buff);
         }
+        SetCanMove(canNotMove);
     }
     public void setSilenceBuff(BaseBuff buff, bool canNotMove){
         if (life < 0f) {
             return;
         }
-        SetCanMove(canNotMove);
         if (canNotMove){
             debuffList.Add(buff);
         }else{
             debuffList.Remove(buff);
         }
+        SetCanMove(canNotMove);
     }
     public void setBoltBuff(BaseBuff buff, bool isInductive){
         if(life < 0f){
@@ -433,6 +434,7 @@ public class Creature : MonoBehaviour{
         underAttackKeyList.Clear();
     }
     public virtual void setInForzen(bool forzen, string playAni = "") {
+        inForzen = forzen;
         if (face != null) {
             if (!forzen) {
                 face.timeScale = 1f;
@@ -444,7 +446,6 @@ public class Creature : MonoBehaviour{
                 stopAllAni();
             }
         }
-        inForzen = forzen;
         SetCanMove(forzen);
     }
     public virtual bool canMoveNext(bool compulsion = false)
@@ -544,8 +545,12 @@ public class Creature : MonoBehaviour{
                 var track = face.AnimationState.AddAnimation(0, aniNameArr[i], loop, 0f);
             }
             aniCall = action;
+            if (aniCallCoroutine != null) {
+                StopCoroutine(aniCallCoroutine);
+            }
             if (action != null) {
-                StartCoroutine(onAniCall(findAnimationsTime(aniNameArr) - offsetTime));
+                aniCallCoroutine = onAniCall(findAnimationsTime(aniNameArr) - offsetTime);
+                StartCoroutine(aniCallCoroutine);
             }
         }else {
             action?.Invoke();
