@@ -536,7 +536,7 @@ public class Enemy : Creature
             }
 
             // This rotation only runs when model_behavior is above 0. A one-shot skill is removed
-            // by id; any other skill is taken off the front and added again at the back. For
+            // by id; any other skill is taken out by id and added again at the back. For
             // example, [A,B,C] casting A becomes [B,C,A].
             if (curSkillData != null && SkillDataArr.Count > 0 && enemyData.model_behavior > 0)
             {
@@ -553,8 +553,12 @@ public class Enemy : Creature
                 }
                 else
                 {
-                    SkillDataArr.RemoveAt(0);
-                    SkillDataArr.Add(curSkillData);
+                    int k = SkillDataArr.FindIndex(s => s.id == curSkillData.id);
+                    if (k >= 0)
+                    {
+                        SkillDataArr.RemoveAt(k);
+                        SkillDataArr.Add(curSkillData);
+                    }
                 }
                 for (int i = ExeCuteSkillDataArr.Count - 1; i >= 0; --i)
                 {
