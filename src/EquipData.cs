@@ -194,11 +194,13 @@ public class EquipData
         {
             int money = UpgradeConfig.Instance.GetLevelValue(equipInfo.gold, i);
             int scrollnum = UpgradeConfig.Instance.GetLevelValue(equipInfo.scroll, i);
+            int dimond = UpgradeConfig.Instance.GetLevelValue(equipInfo.dimond, i);
             // Scroll count is read again each pass because the previous pass spent scrolls.
             ownedScrollnum = PlayerManager.Instance.GetEquipUpItemNum(Part);
-            if (money <= PlayerManager.Instance.Gold && scrollnum <= ownedScrollnum)
+            if (money <= PlayerManager.Instance.Gold && dimond <= PlayerManager.Instance.Dimond && scrollnum <= ownedScrollnum)
             {
                 PlayerManager.Instance.Gold -= money;
+                PlayerManager.Instance.Dimond -= dimond;
                 PlayerManager.Instance.ChangeItemNum(PlayerManager.Instance.GetScrollIdByPart(Part), -scrollnum);
                 level++;
             }
