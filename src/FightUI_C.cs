@@ -173,17 +173,17 @@ public class FightUI_C : BaseUI_C
         Vector3 angle = new Vector3(0,0,-360);
         icon.rectTransform.DOLocalRotate(angle, 20, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart).SetDelay(1).SetId("DoIcon");
         PlayerManager.Instance.GetChapterData(1001);
-        if (!PlayerManager.Instance.isLock(1279) && !PlayerManager.Instance.isLock(1280))
+        bool patrolOpen = !PlayerManager.Instance.isLock(1279);
+        bool sevenDayOpen = !PlayerManager.Instance.isLock(1280);
+        patrol.SetActive(patrolOpen);
+        savenDay.SetActive(sevenDayOpen);
+        if (patrolOpen)
         {
-            patrol.SetActive(true);
-            savenDay.SetActive(true);
             PlayerManager.Instance.InitPatrolInfo();
-            PlayerManager.Instance.InitTask();
         }
-        else
+        if (sevenDayOpen)
         {
-            patrol.SetActive(false);
-            savenDay.SetActive(false);
+            PlayerManager.Instance.InitTask();
         }
 
         SDKManager.Instance.ReportEvent("fight_panel", "p_action", "show");

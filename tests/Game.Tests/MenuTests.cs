@@ -110,6 +110,8 @@ public class MenuTests
         Assert.False(Active(Top + "UnlockUI(Clone)"));
         Assert.True(Active("Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn"));
         Assert.Equal("[1,3,1279]", PlayerPrefs.GetString("UnlockFeaturem1"));
+        GameBoot.Run("click " + Main + "contentbottom/shop", "wait 0.5", "click " + Main + "contentbottom/fight", "wait 0.5");
+        Assert.True(Active("Canvas/Back/FightUI(Clone)/Activity/Patrol/PatrolBtn"));   // the seven-day event is still locked
     }
 
     [Fact]
