@@ -49,6 +49,12 @@ public class HitProcess : MonoBehaviour
             {
                 nowNumber = (float)nowNum / (float)taskList[i];
                 nowMaxNum = taskList[i];
+                if (nowNumber < startNumber)
+                {
+                    startNumber = 0;
+                    startNum = 0;
+                    icon.fillAmount = 0;
+                }
                 isShow = true;
                 return;
             }
