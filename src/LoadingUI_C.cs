@@ -227,6 +227,7 @@ public class LoadingUI_C : BaseUI_C
         {
             Debug.Log("版本号下载报错" + downVerpath);
             _errorAssets.Add(downVerpath);
+            ToLoadRes();
         }));
 
     }
@@ -292,6 +293,7 @@ public class LoadingUI_C : BaseUI_C
         {
             Debug.Log("资源下载报错" + codeverurl);
             _errorAssets.Add(codeverurl);
+            ToLoadRes();
         }));
     }
 
@@ -303,6 +305,25 @@ public class LoadingUI_C : BaseUI_C
         string url = ServerConfig.Instance.GetServerInfo().resUrlPath + PathHelper.NetResUrl;
         long curSize = 0;
         long cutsize = 0;
+        int doneNum = 0;
+        bool hasError = false;
+        Action onFileDone = () =>
+        {
+            doneNum++;
+            if (doneNum >= downList.Count)
+            {
+                //全部完成
+                Debug.Log("下载完成");
+                if (!hasError)
+                {
+                    //写入本地版本信息
+                    FileHelper.WriteFileToString(_localVerPath, _netVer.ToString());
+                    //写入本地总版本信息
+                    FileHelper.WriteFileToString(ServerConfig.Instance.GetFileVerLocalUrl(), JsonHelper.ToJson(NetList));
+                }
+                ToLoadRes();
+            }
+        };
         for (int i = 0; i < downList.Count; i++)
         {
             FileVersionInfo info = downList[i];
@@ -312,22 +333,15 @@ public class LoadingUI_C : BaseUI_C
             {
                 Debug.Log("资源下载报错" + downurl);
                 _errorAssets.Add(downurl);
+                hasError = true;
+                onFileDone();
                 continue;
             }
             WebRequestDownInfo down = new WebRequestDownInfo();
             StartCoroutine(down.DownFile(downurl, localpath, (downinfo) =>
             {
                 curSize += info.Size;
-                if ((int)(((float)curSize / maxSize) * 100) >= 100)
-                {
-                    //全部完成
-                    Debug.Log("下载完成");
-                    //写入本地版本信息
-                    FileHelper.WriteFileToString(_localVerPath, _netVer.ToString());
-                    //写入本地总版本信息
-                    FileHelper.WriteFileToString(ServerConfig.Instance.GetFileVerLocalUrl(), JsonHelper.ToJson(NetList));
-                    ToLoadRes();
-                }
+                onFileDone();
 
             }, (process) =>
             {
@@ -344,6 +358,8 @@ public class LoadingUI_C : BaseUI_C
             {
                 Debug.Log("资源下载报错" + downurl);
                 _errorAssets.Add(downurl);
+                hasError = true;
+                onFileDone();
             }));
         }
     }

@@ -77,6 +77,13 @@ public class BootTests : IDisposable
         File.Delete(Path.Combine(server, "res", "uiprefob.unity3d"));
         GameBoot.Restart(resUrl: server);
         Assert.Equal("v2", GameBoot.Text(Menu + "Lv/icon"));
+
+        // A bundle that fails to download does not stop the start, and the old version stays for the next try.
+        File.WriteAllText(Path.Combine(server, "version.txt"), "1.0.2");
+        File.WriteAllText(Path.Combine(server, "filelist.json"), "[{\"BundleFile\":\"icon.unity3d\",\"MD5\":\"c\",\"Size\":9}]");
+        GameBoot.Restart(resUrl: server);
+        Assert.Equal("v2", GameBoot.Text(Menu + "Lv/icon"));
+        Assert.Equal("1.0.1", File.ReadAllText(Path.Combine(GameBoot.DataDir, "version.txt")));
     }
 
     [Fact]
