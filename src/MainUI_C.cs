@@ -533,6 +533,9 @@ public class MainUI_C : BaseUI_C
 		case EventEnum.UpdateExplevel:
 			OnUpdateInfo();
 			break;
+		case EventEnum.CardCanUp:
+			UpdateSetIsCardGet();
+			break;
 		case EventEnum.UpdateHealthTime:
 		{
 			// This event must carry two DateTime values, the current time and the time of the next
