@@ -112,7 +112,7 @@ public class OpenRewardUI_C: BaseUI_C
 		tipshow.SetActive(false);
 
 		StoreInfo info = StoreConfig.Instance.GetInfo (storeid);
-		if (boxType == 0)
+		if (boxType == 0 && info != null)
 		{
 			var iteminfo = ItemConfig.Instance.GetInfo(info.itemid);
 			UIManager.Instance.LoadSpriteInIcon(icon, iteminfo.icon + "_close");
