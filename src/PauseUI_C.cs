@@ -75,8 +75,7 @@ public class PauseUI_C : BaseUI_C
         });
 
         listView = transform.Find("list/view").GetComponent<ScrollRect>();
-        // The item template arrives through a bundle callback; until it lands, baseItem is null
-        // when the list is filled.
+        // The item template arrives through a bundle callback; the list is refilled once it lands.
         getBaseItem();
 
         var skill_info_trans = transform.Find("skillInfo").gameObject;
@@ -96,6 +95,11 @@ public class PauseUI_C : BaseUI_C
     {
         BundleManager.Instance.GetGameObjectInBundle("uiprefob", "PauseSkill", (g) => {
             baseItem = g;
+            if (isActiveAndEnabled)
+            {
+                clearRender();
+                upRender();
+            }
         });
     }
 
@@ -106,6 +110,7 @@ public class PauseUI_C : BaseUI_C
         // current setting.
         OnClickMask();
         setSoundImage(SoundManager.Instance.isSound);
+        clearRender();
         upRender();
     }
 
