@@ -124,6 +124,8 @@ public class RayBullet : BaseBullet
                 // Enemies are searched ten steps ahead of the tip, so the beam can reach a foe
                 // before visibly touching it.
                 RaycastHit[] hits = Physics.RaycastAll(ryline.start, ryline.forword, Vector3.Distance(ryline.start, ryline.cur + ryline.forword * 10), 1 << LayerMask.NameToLayer("Enemy"));
+                // Farthest first, so the backward loop below meets the nearest enemy first.
+                System.Array.Sort(hits, (a, b) => b.distance.CompareTo(a.distance));
                 if (hits.Length > 0)
                 {
                     List<RaycastHit> hitL = new List<RaycastHit>();
