@@ -331,7 +331,7 @@ public class RogueMaker
                 }
             }
 
-            while (skillArr1.Count < 3)
+            while (skillArr1.Count < 3 && tempList.Exists(t => !randomArray.Contains(t)))
             {
                 int type = tempList[UnityEngine.Random.Range(0, tempList.Count)];
                 if (!randomArray.Contains(type))
@@ -350,7 +350,7 @@ public class RogueMaker
         }
         // There are more than three types here, so three distinct types are drawn from the whole
         // pool.
-        while (skillArr1.Count < 3)
+        while (skillArr1.Count < 3 && randomArray.Count < inUseType.Count)
         {
             int type = inUseType[UnityEngine.Random.Range(0, inUseType.Count)];
             if (!randomArray.Contains(type))
@@ -529,8 +529,8 @@ public class RogueMaker
         }
         List<RogueSkillDataStruct> skillArr = getSameTypeRogueSkill(skill.type);
         // The type leaves the offer rotation only when the chosen skill is the last candidate left
-        // for that type.
-        if (skillArr.Count == 1 && skillArr[0].id == skill.id)
+        // for that type and cannot be learned again.
+        if (skillArr.Count == 1 && skillArr[0].id == skill.id && skill.max_learn_count <= 1)
         {
             inUseType.Remove(skill.type);
         }
@@ -690,9 +690,10 @@ public class RogueMaker
             int num = 0;
             if (IsSoliderPowerUpType(data[i].type))
             {
-                if (SoldierPowerUpDic.ContainsKey(data[i].type))
+                int soliderType = (int)data[i].extraData[0];
+                if (SoldierPowerUpDic.ContainsKey(soliderType))
                 {
-                    num = SoldierPowerUpDic[data[i].type];
+                    num = SoldierPowerUpDic[soliderType];
                 }
                 else
                 {

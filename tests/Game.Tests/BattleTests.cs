@@ -322,6 +322,23 @@ public class BattleTests
     }
 
     [Fact]
+    public void OfferEndsWithFewerSkillsWhenFewerThanThreeOfMoreThanThreeTypesAreOpen()
+    {
+        Menu();
+        var rows = RogueSkillConfig.Instance.configDic;
+        rows.Clear();
+        foreach (int type in new[] { 2, 3, 4, 5 }) // types 4 and 5 hold only a skill whose first level was never learned
+            rows[type] = new RogueSkillDataStruct { id = type, type = type, enable = true, name = "s" + type, level = type < 4 ? 1 : 2,
+                prefix_skill = type < 4 ? 0 : 99, max_learn_count = 1, extraData = new List<float> { 0 } };
+        RogueMaker.Instance.initData();
+        List<RogueSkillDataStruct> offer = null;
+        var draw = new System.Threading.Thread(() => offer = RogueMaker.Instance.getRandomGogueSkill()) { IsBackground = true };
+        draw.Start();
+        Assert.True(draw.Join(5000));
+        Assert.Equal(new[] { "s2", "s3" }, offer.Select(s => s.name).OrderBy(n => n));
+    }
+
+    [Fact]
     public void SameTypeTargetFindsEveryEnemyOfTheCastersType()
     {
         Battle();
