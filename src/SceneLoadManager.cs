@@ -95,7 +95,7 @@ public class SceneLoadManager
         string bundlePath = System.IO.Path.Combine(PathHelper.AppResPath, BundleName);
         WebRequestManager.Instance.GetBundleAssets(bundlePath, assetebundle =>
         {
-            if (assetBundle == null)
+            if (assetebundle == null)
             {
                 CommonTip_C.ShowUI("Scene Load Error", "assets bundle not found: " + BundleName, () =>
                 {
@@ -107,6 +107,7 @@ public class SceneLoadManager
                 }, "sure", "cancel");
                 return;
             }
+            assetBundle = assetebundle;
             Debug.Log("开始场景加载");
 
             AsyncOperation operation = SceneManager.LoadSceneAsync(uiname);
