@@ -529,7 +529,7 @@ public class SevenDayLoginUI_C : BaseUI_C
 
         // Sorts the shared list in dicTask, so the order persists between views. Tasks with a
         // lower status value come first; with equal status, finished tasks go ahead of unfinished
-        // ones. The comparer never returns 0, even for an item compared with itself.
+        // ones. The comparer returns 0 when status and finished state both match.
         tasks.Sort((TaskInfo a, TaskInfo b) =>
          {
              NewTask taska= PlayerManager.Instance.GetTasInfoByDic(a.id);
@@ -545,6 +545,10 @@ public class SevenDayLoginUI_C : BaseUI_C
              else if(taska.status == taskb.status&& counta>=ca&&countb<cb)
              {
                 return -1;
+             }
+             else if (taska.status == taskb.status && (counta >= ca) == (countb >= cb))
+             {
+                return 0;
              }
              return 1;
          });

@@ -108,16 +108,16 @@ public class ActivityTests
 
         GameBoot.Run("click " + Seven + "TaskContent/Grid/Content/Item(Clone)/GetBtn", "wait 1");
         Assert.Equal((10, 2200), (Pm.Activetion, Pm.Gold)); // 10 activity points and 200 gold
-        Assert.Equal((3, 0), (SavedTask(202).status, SavedTask(201).status)); // "Collect 2000 gold" was listed first
+        Assert.Equal((3, 0), (SavedTask(201).status, SavedTask(202).status)); // both are done, so they keep the table's order
         Transform rows = GameObject.Find(Seven + "TaskContent/Grid/Content").transform;
-        Transform row = Enumerable.Range(0, rows.childCount).Select(rows.GetChild).First(t => t.Find("TaskDetail").GetComponent<Text>().text == "Collect 2000 gold");
+        Transform row = Enumerable.Range(0, rows.childCount).Select(rows.GetChild).First(t => t.Find("TaskDetail").GetComponent<Text>().text == "Log in for 1 day(s)");
         Assert.True(row.Find("Got").gameObject.activeSelf);
 
         GameBoot.Run("click " + Seven + "Days/Item5", "wait 0.5");
         Assert.Null(GameObject.Find(Seven + "Days/Item5/Select"));
         GameBoot.Run("click " + Seven + "Days/Item3", "wait 0.5");
-        Assert.Equal("Upgrade a soldier 1 time(s)", GameBoot.Text(Seven + "TaskContent/Grid/Content/Item(Clone)/TaskDetail"));
-        GameBoot.Run("click " + Seven + "TaskContent/Grid/Content/Item(Clone)/GoBtn", "wait 1");
+        Assert.Equal("Clear 1 chapter(s)", GameBoot.Text(Seven + "TaskContent/Grid/Content/Item(Clone)/TaskDetail")); // neither is done
+        GameBoot.Run("click " + Seven + "TaskContent/Grid/Content/Item(Clone)#2/GoBtn", "wait 1"); // "Upgrade a soldier 1 time(s)"
         Assert.Null(GameObject.Find(Seven));
         Assert.NotNull(GameObject.Find("Canvas/Back/CardUI(Clone)"));
     }
