@@ -225,12 +225,12 @@ public class ShipSynthesisItem : MonoBehaviour
             }
             else
             {
-                LockObj.SetActive(false);
+                LockObj?.SetActive(false);
             }
         }
         else
         {
-            LockObj.SetActive(false);
+            LockObj?.SetActive(false);
         }
 
     }
