@@ -559,21 +559,15 @@ public class ShipUI_C : BaseUI_C
 
     void FlyItemAction(string curId)
     {
-        List<string> equipList = PlayerManager.Instance.GetEquipList();
         //找到当前选择的Item 和装备合成部位
         int index = 0;
-        // Counts unfitted gear up to and including curId, plus one on the match. If curId is
-        // already unfitted it is counted twice, so index - 1 lands one row after it.
-        for (int i = 0; i < equipList.Count; i++)
+        // The last row that showed curId, hidden now that it is fitted; UpdateEquip appends rows
+        // past the list's end, so a row's index is not always curId's position in the full list.
+        for (int i = 0; i < MyEquipList.Count; i++)
         {
-            if (PlayerManager.Instance.isEquip(equipList[i]) == -1)
+            if (MyEquipList[i].equipid == curId)
             {
-                index += 1;
-            }
-            if (equipList[i] == curId)
-            {
-                index += 1;
-                break;
+                index = i + 1;
             }
         }
         EquipData indata = PlayerManager.Instance.GetEquipData(curId);
