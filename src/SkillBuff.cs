@@ -13,6 +13,7 @@ public class SkillBuff : BaseBuff
     public float attack;
     public BuffInfo buffInfo;
     protected Dictionary<int, System.Action> _effectActionDic;
+    private bool _effectApplied;
 
 
     /// <summary>
@@ -96,6 +97,7 @@ public class SkillBuff : BaseBuff
             return;
         }
         isEnable = true;
+        _effectApplied = false;
         this.buffInfo = buffInfo;
         round_num = maxRound;
         target = c;
@@ -140,7 +142,11 @@ public class SkillBuff : BaseBuff
             {
                 // The bonus is a share of baseAttack, so stacked effects add up linearly instead
                 // of compounding.
-                target.attack += target.baseAttack * buffInfo.effect_value;
+                if (!_effectApplied)
+                {
+                    target.attack += target.baseAttack * buffInfo.effect_value;
+                    _effectApplied = true;
+                }
                 return;
             }
             target.attack -= target.baseAttack * buffInfo.effect_value;
@@ -188,9 +194,13 @@ public class SkillBuff : BaseBuff
             //减少
             if (isEnable)
             {
-                // Applying sets the rate outright, but removing subtracts from it, so overlapping
-                // reductions do not return to their earlier value.
-                target.injuryReductionRate = buffInfo.effect_value;
+                // Applying adds to the rate once and removing subtracts it, so overlapping
+                // reductions return to their earlier value.
+                if (!_effectApplied)
+                {
+                    target.injuryReductionRate += buffInfo.effect_value;
+                    _effectApplied = true;
+                }
                 return;
             }
             target.injuryReductionRate -= buffInfo.effect_value;
@@ -203,7 +213,11 @@ public class SkillBuff : BaseBuff
             //增加
             if (isEnable)
             {
-                target.criticalRate += buffInfo.effect_value;
+                if (!_effectApplied)
+                {
+                    target.criticalRate += buffInfo.effect_value;
+                    _effectApplied = true;
+                }
                 return;
             }
             target.criticalRate -= buffInfo.effect_value;
