@@ -89,22 +89,22 @@ public class SmallSnowMan : MeleeEnemy {
                 new Vector2Int(0, 1), new Vector2Int(0, -1)
             };
             var offsetIndex = Vector2Int.zero;
+            var canMove = false;
             while (tempIndexArr.Count > 0) {
                 var tempIndex = UnityEngine.Random.Range(0, tempIndexArr.Count);
                 offsetIndex = tempIndexArr[tempIndex];
                 tempIndexArr.RemoveAt(tempIndex);
-                // If the cell cannot be entered, targetEnemy keeps its last value, so a blocked
-                // cell with no enemy can still end the search.
+                // A cell that cannot be entered is skipped, so the search goes on to the other side.
                 if (CanMoveTo(index + offsetIndex)) {
                     targetEnemy = EnemyManager.Instance.getEnemyTarget(index.x + offsetIndex.x, index.y + offsetIndex.y);
-                }
-
-                if (targetEnemy == null) {
-                    break;
+                    if (targetEnemy == null) {
+                        canMove = true;
+                        break;
+                    }
                 }
             }
 
-            if (targetEnemy == null) {
+            if (canMove) {
                 // The sign is flipped before GetMoveToY, so what offsetIndex.y means depends on
                 // that method.
                 index.y = GetMoveToY(-offsetIndex.y, index.y);
