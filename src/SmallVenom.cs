@@ -41,8 +41,15 @@ public class SmallVenom : MeleeEnemy {
             var type = curSkillData.release_type;
             switch (type) {
                 // Release type 4 strikes walls and type 7 strikes soldiers, both after their
-                // animation ends. Any other type does nothing and the turn never ends here.
+                // animation ends, or at once when there is no animation. Any other type does
+                // nothing and the turn never ends here.
                 case 4: {
+                    if (ani == null) {
+                        SoundManager.Instance.PlaySound(143, false);
+                        curSkillCom.targetTag = "Wall";
+                        curSkillCom.releaseSkills();
+                        break;
+                    }
                     ani.gameObject.SetActive(true);
                     ani.DelAllEvent();
                     var time = ani.GetAniTime("dy_gj");
@@ -56,6 +63,12 @@ public class SmallVenom : MeleeEnemy {
                 }
                     break;
                 case 7: {
+                    if (ani == null) {
+                        SoundManager.Instance.PlaySound(144, false);
+                        curSkillCom.targetTag = "Soldier";
+                        curSkillCom.releaseSkills();
+                        break;
+                    }
                     ani.gameObject.SetActive(true);
                     ani.DelAllEvent();
                     var time = ani.GetAniTime("dy_sc2");
