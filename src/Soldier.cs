@@ -175,6 +175,8 @@ public class Soldier : Creature {
     /// skills run one after another.
     /// </summary>
     protected virtual IEnumerator DoRelease() {
+        if (curSkills.Count == 0)
+            yield break;
         BaseSkill bs = curSkills[0];
         if (bs != null) {
             if (bs.skillData.effect_res.Length > 0) {
