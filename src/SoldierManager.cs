@@ -759,6 +759,8 @@ public class SoldierManager {
 					tempPos = new List<Vector3>();
 					tempIndex = new List<Vector2Int>();
 				}
+				tempPos.Clear();
+				tempIndex.Clear();
 				Vector2Int index = getIndexByPos(nowPos);
                 tempIndex.Add(index);
 				tempPos.Add(getSoldierPositionByIndex(index.x,index.y));
@@ -1389,7 +1391,8 @@ public class SoldierManager {
 					obj.transform.position = temp;
 					obj.Play(1.5f);
 				});
-				// The soldiers are pooled but not removed from the soldiers list here.
+				// The soldiers are pooled and removed from the soldiers list here.
+				soldiers.Remove(s);
 				s.clear();
 				MYPool.Instance.recover(s.signKey, s.gameObject);
 			}
