@@ -248,13 +248,17 @@ public class StoreItem : MonoBehaviour
                         var nowTime = DateTime.Now;
                         TimeSpan _spanTime = time - nowTime;
                         
-                        // TimeSpan hh format drops whole days and shows no sign, so a negative
-                        // span looks positive until the flag is cleared.
-                        moneytext.text = _spanTime.ToString("hh\\:mm\\:ss");
-                        
+                        // TimeSpan hh format drops whole days and shows no sign, so only a
+                        // positive span is shown as a countdown.
                         if (_spanTime.TotalSeconds <= 0)
                         {
                             PlayerManager.Instance.DayChestData = false;
+                            goldicon.gameObject.SetActive(true);
+                            moneytext.text = TextConfig.Instance.GetText("text_28");
+                        }
+                        else
+                        {
+                            moneytext.text = _spanTime.ToString("hh\\:mm\\:ss");
                         }
                     }, true);
                 }
