@@ -646,9 +646,8 @@ public class TermManager {
     //击杀敌人后，恢复生命
     protected void OnKillCreature(string equipid, TermInfo info) {
         if (info.child_type == 1 && WarManager.Instance.killEnemyCount % info.extraData[0] == 0) {
-            // Unlike InWallLifeReply, this passes extraData[1] / 100 as an amount and not as a
-            // share of maxLife.
-            WarManager.Instance.wall.DoReplyLife(info.extraData[1] / 100f);
+            // Like InWallLifeReply, this heals extraData[1] percent of max wall life.
+            WarManager.Instance.wall.DoReplyLife(WarManager.Instance.wall.maxLife * info.extraData[1] / 100f);
             WarManager.Instance.onUpdateWallLife(true);
         }
     }
@@ -675,7 +674,7 @@ public class TermManager {
     protected void OnUpdateCombo(string equipid, TermInfo info) {
         if (info.child_type == 1) {
             if (WarManager.Instance.comboNum >= info.extraData[0]) {
-                WarManager.Instance.wall.DoReplyLife(info.extraData[1] / 100f);
+                WarManager.Instance.wall.DoReplyLife(WarManager.Instance.wall.maxLife * info.extraData[1] / 100f);
                 WarManager.Instance.onUpdateWallLife(true);
             } 
         }
