@@ -75,9 +75,15 @@ public class UIManager
         else
         {
             // The panel is registered only once the bundle callback fires, so a second ShowUI for
-            // the same name before then creates a second instance and the later Add throws on the
-            // duplicate key.
+            // the same name before then creates a second instance, which is discarded when its
+            // callback finds the name already registered.
             DefaultCreateUI(uiPathName, uiname, (ui) => {
+                if (UIDic.ContainsKey(uiname))
+                {
+                    UnityEngine.Object.Destroy(ui);
+                    LoadAction?.Invoke(UIDic[uiname]);
+                    return;
+                }
                 LoadAction?.Invoke(ui);
                 // LoadAction runs before registration, so inside it isShowUI and GetShowUI still
                 // return false and null for this panel.
@@ -308,7 +314,7 @@ public class UIManager
     }
 
     /// <summary>
-    /// When the bundle is already cached LoadSuc is never called.
+    /// When the bundle is already cached LoadSuc is called at once.
     /// </summary>
     public void LoadAltas(Action LoadSuc)
     {
@@ -320,6 +326,10 @@ public class UIManager
                 value = dic;
                 LoadSuc?.Invoke();
             });
+        }
+        else
+        {
+            LoadSuc?.Invoke();
         }
     }
 
