@@ -115,7 +115,8 @@ public class WebRequestDownInfo
         }
         Debug.Log("下载完成: " + path);
         if (web.result == UnityWebRequest.Result.ConnectionError ||
-            web.result == UnityWebRequest.Result.ProtocolError)
+            web.result == UnityWebRequest.Result.ProtocolError ||
+            web.result == UnityWebRequest.Result.DataProcessingError)
         {
             Debug.LogError(web.error + "\n");
             MonoCommonTips.ShowUI("Notification", "Update fail" + "\n" + web.error, () => { }, () => { });
