@@ -168,6 +168,10 @@ public class WebRequestManager : MonoBehaviour
             {
                 action?.Invoke(true);
             }
+            else
+            {
+                action?.Invoke(false);
+            }
         }, null, () =>
         {
             ProcessLoadingUI_C.CloseUI();
@@ -198,6 +202,10 @@ public class WebRequestManager : MonoBehaviour
             {
                 action?.Invoke(true, temp.data.userData.waves);
             }
+            else
+            {
+                action?.Invoke(false, -1);
+            }
         }, null, () =>
         {
             Debug.LogWarning("波次 获取失败");
@@ -226,6 +234,10 @@ public class WebRequestManager : MonoBehaviour
             if (temp.code == 0)
             {
                 action?.Invoke(temp.data.special);
+            }
+            else
+            {
+                action?.Invoke(null);
             }
         }, null, () =>
         {
@@ -320,6 +332,7 @@ public class WebRequestManager : MonoBehaviour
             else
             {
                 CommonTips_C.ShowUI("text_1204");
+                action?.Invoke(false);
             }
         }, null, () =>
         {
@@ -349,6 +362,10 @@ public class WebRequestManager : MonoBehaviour
             if (temp.code == 0)
             {
                 action?.Invoke(true);
+            }
+            else
+            {
+                action?.Invoke(false);
             }
         }, null, () =>
         {
@@ -455,6 +472,10 @@ public class WebRequestManager : MonoBehaviour
                 PlayerManager.Instance.Health += temp.data.energy;
                 action?.Invoke(true);
             }
+            else
+            {
+                action?.Invoke(false);
+            }
         }, null, () =>
         {
             Debug.LogWarning("更新体力 获取失败");
@@ -473,6 +494,10 @@ public class WebRequestManager : MonoBehaviour
             if (temp.code == 0)
             {
                 action?.Invoke(true);
+            }
+            else
+            {
+                action?.Invoke(false);
             }
         }, null, () =>
         {
@@ -572,6 +597,10 @@ public class WebRequestManager : MonoBehaviour
             {
                 action?.Invoke(true);
             }
+            else
+            {
+                action?.Invoke(false);
+            }
         }, null, () =>
         {
             Debug.LogWarning("卡牌上阵 获取失败");
@@ -601,6 +630,10 @@ public class WebRequestManager : MonoBehaviour
             if (temp.code == 0)
             {
                 action?.Invoke(true);
+            }
+            else
+            {
+                action?.Invoke(false);
             }
         }, null, () =>
         {
@@ -655,6 +688,10 @@ public class WebRequestManager : MonoBehaviour
             {
                 action?.Invoke(true);
             }
+            else
+            {
+                action?.Invoke(false);
+            }
         }, null, () =>
         {
             Debug.LogWarning("引导更新 获取失败");
@@ -686,7 +723,10 @@ public class WebRequestManager : MonoBehaviour
             {
                 action?.Invoke(true);
             }
-            action?.Invoke(true);
+            else
+            {
+                action?.Invoke(false);
+            }
         }, null, () =>
         {
             Debug.LogWarning("广告购买 获取失败");
@@ -998,6 +1038,10 @@ public class WebRequestManager : MonoBehaviour
             if (temp.code == 0)
             {
                 action?.Invoke(true);
+            }
+            else
+            {
+                action?.Invoke(false);
             }
         }, null, () =>
         {
