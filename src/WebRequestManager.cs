@@ -30,7 +30,7 @@ public class WebRequestManager : MonoBehaviour
 
     }
 
-    #region ╪вечик
+    #region Login
     private string UpdateTokenUrl
     {
         get
@@ -144,7 +144,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ┤╨╫╒
+    #region Chapter battle
     private string StartGameUrl
     {
         get
@@ -376,7 +376,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ╪╡╔ь
+    #region Player data
     private string BuyEnergyUrl
     {
         get
@@ -574,7 +574,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ┐г┼г
+    #region Cards
     private string EnterCardUrl
     {
         get
@@ -643,7 +643,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ╔╠╟╒╪╡╔ь╪ю╚А
+    #region Store
 
     private string BuyStoreUrl
     {
@@ -665,7 +665,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ╧╡═│▓▀┐пё╜╪▐
+    #region Guides
     private string GuildUrl
     {
         get
@@ -701,7 +701,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ╣цй└▀§╟ыё┴┬Ёё┤╪▐
+    #region Ad purchase
     private string UserAdEnegyUrl
     {
         get
@@ -736,7 +736,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ╩╝╩╝╚б┬¤╩╘╧э╞Ж╩є╦╫┴ь
+    #region Battle progress data
     [Serializable]
     private class WarGameTempData
     {
@@ -755,7 +755,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ╩╪╥е─г╩Ї
+    #region Mail
     public string EmailListUrl
     {
         get
@@ -897,7 +897,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ┤╫эж╣ы─▄Уфод¤Б
+    #region Response handling
     private ReceiveTempData GetValue(string value,string getType,bool isShowReward=true, bool isUpdateCurSelect = false)
     {
         ReceiveTempData temp = JsonMapper.ToObject<ReceiveTempData>(value);
@@ -976,7 +976,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ╩ы╥╗─г╩Ї -╧ь╝╠╛╞
+    #region Battle progress save
     private string GetWarGameDataUrl
     {
         get
@@ -1018,7 +1018,7 @@ public class WebRequestManager : MonoBehaviour
     #endregion
 
 
-    #region ░х╦╛lian╟╗
+    #region Diamond cost
     private string CostDiamonds
     {
         get
@@ -1050,7 +1050,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region ┴ь╠╓═Стяж─г╩Ї
+    #region Config
     public void GetConfig(string cururl, Action<string> action)
     {
         WebRequestDownInfo info = new WebRequestDownInfo();
@@ -1067,7 +1067,7 @@ public class WebRequestManager : MonoBehaviour
         }));
     }
     #endregion
-    #region ╧╡═│eventmail╨┬╩т╝■
+    #region Asset bundles
 
     public void GetBundleAssets(string path, Action<AssetBundle> completeaction)
     {
@@ -1108,7 +1108,7 @@ public class WebRequestManager : MonoBehaviour
     }
     #endregion
 
-    #region п┘╫ь
+    #region Release
     private void OnDestroy()
     {
         Dispose();
