@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Stamina purchase (J18), patrol rewards (J19), the seven-day event (J20), the gift bag (J21), and their rules.
+// Stamina purchase, patrol rewards, the seven-day event, the gift bag, and their rules.
 public class ActivityTests
 {
     const string Buy = "Canvas/TopUI/CommonBuyTip(Clone)/";

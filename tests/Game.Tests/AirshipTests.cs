@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Airship jobs through the booted game: fit parts (J28), upgrade (J29), decompose (J30), synthesis (J31), ships (J32), and their rules.
+// Airship jobs through the booted game: fit parts, upgrade, decompose, synthesis, ships, and their rules.
 public class AirshipTests
 {
     const string Ship = "Canvas/Back/ShipUI(Clone)/", Detail = "Canvas/UI/ShipDetailUI(Clone)/", Synth = "Canvas/UI/SynthesisUI(Clone)/",

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The battle as the Player plays it (J11-J17: fight, swap, rogue skills, pause, quit, revive, result) and the rules it rests on.
+// The battle as the Player plays it (fight, swap, rogue skills, pause, quit, revive, result) and the rules it rests on.
 public class BattleTests
 {
     const string Top = "Canvas/TopUI/";

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-// The Fight page as the Player drives it: choose a chapter (J8), preview its hero (J9), claim chapter chests (J10), and their rules.
+// The Fight page as the Player drives it: choose a chapter, preview its hero, claim chapter chests, and their rules.
 public class FightPageTests
 {
     const string Fight = "Canvas/Back/FightUI(Clone)/";

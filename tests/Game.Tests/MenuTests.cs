@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Main menu jobs: page switching and top bar (J2), feature unlocks (J3), guides (J4), level-up (J5),
-// stamina regeneration (J6), idle-gift timer (J7), and their rules.
+// Main menu jobs: page switching and top bar, feature unlocks, guides, level-up,
+// stamina regeneration, idle-gift timer, and their rules.
 public class MenuTests
 {
     const string Main = "Canvas/UI/MainUI(Clone)/", Top = "Canvas/TopUI/", Tip = "Canvas/Tip/CommonTips(Clone)/back(Clone)/content";

@@ -5,7 +5,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// The shop page as the Player drives it: store goods (J22), free currency by ad (J23), lottery chests (J24), and their rules.
+// The shop page as the Player drives it: store goods, free currency by ad, lottery chests, and their rules.
 public class ShopTests
 {
     const string Store = "Canvas/Back/StoreUI(Clone)/Scroll View/Viewport/Content/";

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The Relic page (J33) and the settings screen (J34) through the booted game, with the talent refusals and the language change.
+// The Relic page and the settings screen through the booted game, with the talent refusals and the language change.
 public class TalentSettingsTests
 {
     const string Item = "click \"Canvas/Back/TalentUI(Clone)/Scroll View/Viewport/Content/Item(Clone)#";
