@@ -7,6 +7,13 @@ using UnityEngine;
 public class BoltBullet : BaseBullet
 {
     protected Vector3 lastHit = Vector3.zero;
+    protected float baseMultiplier;
+
+    public override void setData(SkillDataStruct skillData, string targetTag, Vector3 end)
+    {
+        baseMultiplier = skillData.damage_multiplier;
+        base.setData(skillData, targetTag, end);
+    }
     
     public override void clear()
     {
@@ -45,11 +52,16 @@ public class BoltBullet : BaseBullet
 
                     if (skillData.ejection_damping != null && skillData.ejection_damping.Count > 0)
                     {
-                        // damage_multiplier is written onto the shared skillData, so the value for
-                        // jump n is ejection_damping[n-1] and stays set after the shot ends.
+                        // damage_multiplier is written onto the skill's shared skillData before each
+                        // hit: jump n takes ejection_damping[n-1], and each shot's first hit the
+                        // skill's own multiplier again.
                         if (hit_count > 0 && hit_count -1 >= 0 && hit_count -1 < skillData.ejection_damping.Count)
                         {
                             skillData.damage_multiplier = skillData.ejection_damping[hit_count - 1];
+                        }
+                        else if (hit_count == 0)
+                        {
+                            skillData.damage_multiplier = baseMultiplier;
                         }
                     }
 

@@ -288,7 +288,7 @@ public class EnemyManager
                     Vector3 toPos = getPosition(enemy);
                     // The enemy starts above the field (y = 12 + row) and slides down to its grid
                     // position in 0.5 s.
-                    enemy.gameObject.transform.localPosition = new Vector3(toPos.x, 12 + _x, 0);
+                    enemy.gameObject.transform.localPosition = new Vector3(toPos.x, 12 + enemy.index.x, 0);
                     enemy.moveTo(toPos, 0.5f);
                     // Summoned enemies are linked both ways: the enemy knows its boss, and the
                     // boss lists it in summonSoldiers.
@@ -1040,9 +1040,13 @@ public class EnemyManager
         int curY = enemy.index.y;
         int curMax = curX;
         List<Enemy> otherEnemies = new List<Enemy>();
+        bool blocked = false;
 
-        for (int i = curX + 1; EnemyMaker.Instance.isLegalIndex(i, curY) && i <= curX + repelCellNum; i++)
+        for (int i = curX + 1; !blocked && EnemyMaker.Instance.isLegalIndex(i, curY) && i <= curX + repelCellNum; i++)
         {
+            // A blocker anywhere in the row stops the push before that row.
+            int rowMax = curMax;
+            int rowCount = otherEnemies.Count;
             for (int j = curY; j < curY + enemy.BodySize[0]; j++)
             {
                 Enemy temp = getEnemyByIndex(i, j);
@@ -1052,9 +1056,17 @@ public class EnemyManager
                 }
                 else
                 {
-                    if ((temp.isBoss && !compulsion) || !temp.canMoveNext(true)) break;
+                    if ((temp.isBoss && !compulsion) || !temp.canMoveNext(true))
+                    {
+                        blocked = true;
+                        curMax = rowMax;
+                        otherEnemies.RemoveRange(rowCount, otherEnemies.Count - rowCount);
+                        break;
+                    }
                     curMax = temp.index.x;
-                    otherEnemies.Add(temp);
+                    // An enemy covering several of the cells passed is moved back once.
+                    if (!otherEnemies.Contains(temp))
+                        otherEnemies.Add(temp);
                 }
             }
         }
@@ -1506,6 +1518,10 @@ public class EnemyManager
                 {
                     //x 单位宽度  y 单位的高度
                     int _x = data.size[1] - 1;
+                    // The loop index is copied before the load, so each enemy's landing callback
+                    // knows whether it is the last group even when the bundle loads later.
+                    int curI = i;
+                    int maxI = insertIndx.Count - 1;
                     makeEnemyByIndex(_x, insertIndx[i][0], (EnemyType)data.id, 1, (e) =>
                     {
                         if (e == null)
@@ -1516,10 +1532,6 @@ public class EnemyManager
                         Vector3 toPos = getPosition(e);
                         e.gameObject.transform.position = new Vector3(toPos.x, 12, 0);
                         RushEffect rushE = null;
-                        // The loop index is copied so each enemy's landing callback knows whether
-                        // it is the last group.
-                        int curI = i;
-                        int maxI = insertIndx.Count - 1;
                         WarManager.Instance.GetEffect<RushEffect>(rush =>
                         {
                             if (rush == null)
@@ -1600,11 +1612,13 @@ public class EnemyManager
             for (int index = skill.skillData.effect_range.Count - 1; index >= 0; index--)
             {
                 Vector2Int newIndex = startIndex + skill.skillData.effect_range[index];
+                // Only the last cell of the last shell ends the skill.
+                bool last = i == countShell - 1 && index == 0;
                 makeEnemyByIndex(newIndex.x, newIndex.y, (EnemyType)skill.skillData.occupy_id, 1, (e) =>
                 {
                     if (e == null)
                     {
-                        if (i == countShell - 1)
+                        if (last)
                             skill.OnSkillEnd();
                         return;
                     }
@@ -1612,7 +1626,7 @@ public class EnemyManager
                     e.transform.SetParent(tempEnemyLayer);
                     e.gameObject.transform.position = start;
                     occupyEnemy.Add(e);
-                    if (i == countShell - 1)
+                    if (last)
                         skill.OnSkillEnd();
                 });
             }
@@ -1654,6 +1668,8 @@ public class EnemyManager
             var s = SoldierManager.Instance.GetRandomSoldierCanOccupied(startIndex, ranges);
             if (s != null)
             {
+                int curI = i;
+                int tNum = num - 1;
                 makeEnemyByIndex(s.index.x, s.index.y, (EnemyType)type, 1, (e) =>
                 {
                     if (e == null)
@@ -1662,9 +1678,7 @@ public class EnemyManager
                     occupyEnemy.Add(e);
                     e.setIndex(s.index);
                     Vector3 toPos = s.gameObject.transform.position;
-                    int curI = i;
-                    int tNum = num - 1;
-                    e.bezierMoveTo(toPos, 0.5f, 2, false, 0.2f * i, () =>
+                    e.bezierMoveTo(toPos, 0.5f, 2, false, 0.2f * curI, () =>
                     {
                         if (curI == tNum)
                             callBack?.Invoke();
@@ -1952,6 +1966,8 @@ public class EnemyManager
             int randomIndex = Random.Range(0, emptyIndex.Count);
             var curIndex = emptyIndex[randomIndex];
             emptyIndex.RemoveAt(randomIndex);
+            int curI = i;
+            int tNum = born_count - 1;
             makeEnemyByIndex(curIndex.x, curIndex.y, EnemyType.MOLTEN_GIANT, summonE.level, (eMoltenGiant) =>
             {
                 if (eMoltenGiant == null)
@@ -1965,8 +1981,6 @@ public class EnemyManager
                 eMoltenGiant.gameObject.transform.position = summonE.transform.position;
                 enemies.Add(eMoltenGiant);
                 var targetPos = GetSizePosition(curIndex, new Vector2Int(edata.size[0], edata.size[1]));
-                int curI = i;
-                int tNum = born_count - 1;
                 eMoltenGiant.bezierMoveTo(targetPos, 0.5f, 2, true, 0.2f, () =>
                 {
                     if (curI == tNum)

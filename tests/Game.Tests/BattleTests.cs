@@ -364,4 +364,70 @@ public class BattleTests
         var offsets = new List<Vector2Int> { new Vector2Int(-1, 0), new Vector2Int(0, 3), new Vector2Int(-2, 1) }; // (row, column)
         Assert.Equal(new[] { new Vector2Int(3, 2), new Vector2Int(4, 1) }, EnemyManager.Instance.GetCanMoveIndexList(slime, offsets));
     }
+
+    class CountedSummon : SummonSkill { public int ends; public override void OnSkillEnd() => ends++; }
+
+    [Fact]
+    public void SummonOverSeveralCellsEndsTheSkillOnce()
+    {
+        Battle();
+        Enemy slime = Enemies[0];
+        CountedSummon skill = slime.gameObject.AddComponent<CountedSummon>();
+        skill.owner = slime;
+        skill.skillData = new SkillDataStruct { bullets_num = 1, occupy_id = 2001,
+            effect_range = new List<Vector2Int> { new Vector2Int(-1, 0), new Vector2Int(-2, 0) } };
+        EnemyManager.Instance.OnSummorSkill(skill);
+        Assert.Equal(1, skill.ends);
+    }
+
+    [Fact]
+    public void RepelStopsBeforeABlockerAndMovesEachPassedEnemyBackOnce()
+    {
+        Battle();
+        Enemy pushed = Enemies.First(e => e.index.y == 1), boss = Enemies.First(e => e.index.y == 4);
+        pushed.setIndex(2, 1);
+        boss.setIndex(3, 1);
+        boss.isBoss = true;
+        EnemyManager.Instance.OnRepelEnemy(pushed, "k", 3, false);
+        Assert.Equal(new Vector2Int(2, 1), pushed.index);
+
+        boss.setIndex(5, 4);
+        pushed.setIndex(1, 1);
+        var wave = new int[6, 6];
+        wave[4, 1] = 2014; // a 2 x 2 giant over rows 3-4
+        EnemyManager.Instance.makeEnemy(wave);
+        Enemy giant = Enemies.First(e => e.BodySize[1] == 2);
+        EnemyManager.Instance.OnRepelEnemy(pushed, "k", 3, true);
+        Assert.Equal(new Vector2Int(4, 1), pushed.index);
+        Assert.Equal(new Vector2Int(3, 1), giant.index);
+    }
+
+    class Bolt : BoltBullet { public void Hit(GameObject target, int jumps) { hit_count = jumps; afterHit(target); } }
+
+    [Fact]
+    public void EachChainShotOpensWithTheSkillsOwnMultiplier()
+    {
+        Battle();
+        FireSkill skill = SoldierManager.Instance.Soldiers[0].gameObject.AddComponent<FireSkill>();
+        skill.owner = SoldierManager.Instance.Soldiers[0];
+        skill.skillData = new SkillDataStruct { damage_multiplier = 1.2f, ejection_count = 1, ejection_damping = new List<float> { 0.5f }, bullet_res = "b", hit_res = "", effect_res = "" };
+        Bolt Shot()
+        {
+            var shot = new GameObject("shot");
+            new GameObject("face").transform.SetParent(shot.transform);
+            shot.AddComponent<BoxCollider>();
+            Bolt bolt = shot.AddComponent<Bolt>();
+            bolt.owner = skill;
+            bolt.setData(skill.skillData, "Enemy", Vector3.zero); // both shots are set up before either fires
+            skill.bullets.Add(bolt);
+            return bolt;
+        }
+        Bolt first = Shot(), second = Shot();
+        first.fire();
+        first.Hit(Enemies[0].gameObject, 1); // the first shot's jump
+        Assert.Equal(0.5f, skill.skillData.damage_multiplier);
+        second.fire();
+        second.Hit(Enemies[0].gameObject, 0);
+        Assert.Equal(1.2f, skill.skillData.damage_multiplier);
+    }
 }
